@@ -1,0 +1,9 @@
+namespace Quaneno.Qlcd.Image.Model.EffectSetting.Ny8L
+{
+    /// <summary>
+    /// An effect type that adds no settings to the base class.
+    /// </summary>
+    public class All1Effect : AbstractEffect
+    {
+    }
+}

@@ -1,0 +1,25 @@
+namespace Q_LCD.Core.Enum
+{
+    /// <summary>
+    /// Flowing Type
+    /// </summary>
+    public enum EffectDirectionType
+    {
+        /// <summary>
+        /// Left To Right
+        /// </summary>
+        LeftToRight = 0,
+        /// <summary>
+        /// Right To Left
+        /// </summary>
+        RightToLeft,
+        /// <summary>
+        /// Up To Down
+        /// </summary>
+        UpToDown,
+        /// <summary>
+        /// Down To Up
+        /// </summary>
+        DownToUp
+    }
+}
