@@ -7,6 +7,8 @@ namespace Quaneno.Qlcd.Image.Enum
         /// <summary>
         /// Static uses the preset threshold; the other two compute one from the histogram.
         /// </summary>
-        Static,Otsu,Iterative
+        Static,Otsu,Iterative,
+        ColorToBlackWhiteWithThreshold = Static,
+        ColorToBlackWhiteWithAutoThreshold = Otsu
     }
 }

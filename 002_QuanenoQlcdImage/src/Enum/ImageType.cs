@@ -7,6 +7,7 @@ namespace Quaneno.Qlcd.Image.Enum
 		/// <summary>
 		/// Output file format choices; None is the first value.
 		/// </summary>
-		None, Bmp, Jpeg, Png, Gif, Tiff
+		None, Bmp, Jpeg, Png, Gif, Tiff,
+		CBitmap = Bmp
 	}
 }

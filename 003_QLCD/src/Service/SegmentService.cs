@@ -1,4 +1,3 @@
-using Microsoft.Practices.ServiceLocation;
 using Quaneno.Gui;
 using Q_LCD.Core.Light;
 using Q_LCD.Core.LdbFile;

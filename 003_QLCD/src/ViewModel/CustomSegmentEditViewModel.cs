@@ -15,7 +15,6 @@ using Q_LCD.Model.UndoRedo;
 using Q_LCD.Model.UndoRedo.Data;
 using Q_LCD.Service;
 using Q_LCD.View;
-using Microsoft.Practices.ServiceLocation;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;

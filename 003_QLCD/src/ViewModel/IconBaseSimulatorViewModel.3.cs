@@ -14,7 +14,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Xml.Linq;
 using GalaSoft.MvvmLight;
-using Microsoft.Practices.ServiceLocation;
 using Quaneno.Gui.CommandWpf;
 using Q_LCD.Component;
 using Q_LCD.Component.TextSegment;
