@@ -11,18 +11,12 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
     /// <summary>
     /// astar算法
     /// </summary>
-    class AstarPathAlgorithm
+    class AstarPathAlgorithm : BaseFindMethod
     {
         /// <summary>
         /// config
         /// </summary>
         public FindPathConfig Config { get; }
-
-        /// <summary>
-        /// backgroundWorker
-        /// </summary>
-        public BackgroundWorker BackgroundWorker { get; set; }
-
 
         /// <summary>
         /// cConstruct
@@ -40,7 +34,7 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
         /// </summary>
         /// <param name="isAccuracy"></param>
         /// <returns></returns>
-        public ConnectedInfo FindPath(bool isAccuracy = false)
+        public override ConnectedInfo FindPath(bool isAccuracy = false)
         {
             // Returns null when cancelled, which callers have to tell apart from an error result.
             var config = Config;

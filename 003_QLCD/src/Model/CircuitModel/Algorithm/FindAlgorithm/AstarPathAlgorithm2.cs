@@ -9,7 +9,7 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
     /// <summary>
     /// astar算法
     /// </summary>
-    class AstarPathAlgorithm2
+    class AstarPathAlgorithm2 : BaseFindMethod
     {
         /// <summary>
         /// 配置
@@ -28,7 +28,7 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
         /// 寻找路径
         /// </summary>
         /// <returns></returns>
-        public ConnectedInfo FindPath()
+        public override ConnectedInfo FindPath(bool isAccuracy = false)
         {
             var config = Config;
 

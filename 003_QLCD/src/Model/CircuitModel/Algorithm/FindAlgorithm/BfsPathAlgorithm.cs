@@ -10,7 +10,7 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
     /// Shortest 4-neighbour route from StartPoint to EndPoint that avoids elements and does not
     /// cross existing wires.
     /// </summary>
-    internal class BfsPathAlgorithm
+    internal class BfsPathAlgorithm : BaseFindMethod
     {
         #region Properties
 
@@ -32,7 +32,7 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
         /// <summary>
         /// On failure, ConnectPoints holds only the start and end points, and IsError is set.
         /// </summary>
-        public ConnectedInfo FindPath()
+        public override ConnectedInfo FindPath(bool isAccuracy = false)
         {
             var GetFindConfig = Config;
 
