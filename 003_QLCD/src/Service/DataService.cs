@@ -447,7 +447,7 @@ namespace Q_LCD.Service
                 {
                     proj.IconSimutlorInfo = GetConvertToIconSimutlorInfo();
                 }
-                else if (project.Mode == LcdMode.Maxtrix)
+                else if (project.Mode == LcdMode.Matrix)
                 {
                     proj.MartixInfo = GetMartixInfo();
                 }
@@ -509,7 +509,7 @@ namespace Q_LCD.Service
                     var iconSimulatorModel = _iconBaseSimulatoModel;
                     IconSimulatoInfoConvertToIconSimulatoModel(iconSimulatorInfo, iconSimulatorModel);
                 }
-                if (lcdProject.MartixInfo != null && projectModel.Mode == LcdMode.Maxtrix)
+                if (lcdProject.MartixInfo != null && projectModel.Mode == LcdMode.Matrix)
                 {
                     var martixInfo = lcdProject.MartixInfo;
                     var martixSentenceInfo = martixInfo.MartixSentence;

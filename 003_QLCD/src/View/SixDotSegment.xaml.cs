@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
-using Quaneno.Tools;
 using Q_LCD.Core.Utilities;
 using Q_LCD.Model.SimutlorData.IconBaseData;
 using System.Windows.Data;

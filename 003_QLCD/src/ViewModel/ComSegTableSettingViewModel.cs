@@ -7,7 +7,6 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Q_LCD.Core.Utilities;
-using Xceed.Wpf.Toolkit;
 
 namespace Q_LCD.ViewModel
 {

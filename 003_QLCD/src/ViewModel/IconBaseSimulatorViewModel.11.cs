@@ -8,7 +8,6 @@ using Q_LCD.Core.Enum;
 using Q_LCD.Model.CircuitModel;
 using Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm;
 using Q_LCD.Model.CircuitModel.Algorithm.Model;
-using Q_LCD.Model.CircuitModel.Parser;
 using Q_LCD.Model.SegmentModel;
 using Q_LCD.Model.SimutlorData.IconBaseData;
 using Q_LCD.Model.UndoRedo;

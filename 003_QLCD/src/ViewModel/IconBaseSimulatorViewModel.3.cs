@@ -14,23 +14,17 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Xml.Linq;
 using GalaSoft.MvvmLight;
-using Quaneno.Gui.CommandWpf;
 using Q_LCD.Component;
-using Q_LCD.Component.TextSegment;
 using Q_LCD.Core.Enum;
-using Q_LCD.Core.Helper;
-using Q_LCD.Core.Simulator;
 using Q_LCD.Model;
 using Q_LCD.Model.LdbFile;
 using Q_LCD.Model.Project;
 using Q_LCD.Model.SegmentModel;
 using Q_LCD.Model.SimutlorData.IconBaseData;
-using Q_LCD.Model.SystemOption;
 using Q_LCD.Model.UndoRedo;
 using Q_LCD.Model.UndoRedo.Data;
 using Q_LCD.Model.UndoRedo.Info;
 using Q_LCD.Service;
-using Q_LCD.Service.Impl;
 using Q_LCD.View;
 
 namespace Q_LCD.ViewModel

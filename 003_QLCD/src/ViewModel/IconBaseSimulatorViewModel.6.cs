@@ -15,7 +15,6 @@ using System.Collections;
 using System.Linq;
 using System.Windows.Shapes;
 using Q_LCD.Model.UndoRedo.Data;
-using Q_LCD.Model.ProjectData.DocumentationData;
 
 namespace Q_LCD.ViewModel
 {

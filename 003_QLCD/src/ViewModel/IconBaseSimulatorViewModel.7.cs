@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.Command;
 using Q_LCD.Component;
 using Q_LCD.Core.Dependency;
 using Q_LCD.Core.Utilities;
-using Q_LCD.Helpers;
 using Q_LCD.Model.Message;
 using Q_LCD.Model.SegmentModel;
 using Q_LCD.Model.SimutlorData.IconBaseData;

@@ -16,13 +16,8 @@ namespace Q_LCD.ViewModel
     using System.Windows.Media.Animation;
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Command;
-    using Q_LCD.Commands;
-    using Q_LCD.Core.Coordinate;
     using Q_LCD.Core.Enum;
-    using Q_LCD.Core.Generic.Coordinate;
-    using Q_LCD.Core.Mapping;
     using Q_LCD.Core.Utilities;
-    using Q_LCD.Messages;
     using Q_LCD.Model.CircuitModel;
     using Q_LCD.Model.SegmentModel;
     using Q_LCD.Model.SimutlorData.IconBaseData;

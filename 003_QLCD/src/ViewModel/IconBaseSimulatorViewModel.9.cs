@@ -10,7 +10,6 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Q_LCD.Core.Enum;
-using Q_LCD.Core.PubService;
 using Q_LCD.Core.Utilities;
 using Q_LCD.Model.CircuitModel;
 using Q_LCD.Model.SegmentModel;

@@ -391,7 +391,7 @@ namespace Q_LCD.ViewModel
 
                 // All removals in one click become a single undo step.
                 if (undoList.Count > 0)
-                    UndoRedoManager.Add(new UndoRedoMuiltiComSegData(this, undoList, this));
+                    UndoRedoManager.Add(new UndoRedoMuiltiComSegData(this, undoList, this, "ContactPointMouseDown"));
 
                 #endregion 移除該連線部分
             }

@@ -16,11 +16,6 @@ using System.Linq;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Q_LCD.Core.Enum;
-using Q_LCD.Core.Model;
-using Q_LCD.Core.WCFInterface;
-using Q_LCD.Core.WCFInterface.ClientManager;
-using Q_LCD.Core.WCFInterface.Command;
-using Q_LCD.Core.WCFInterface.Command.Parameters;
 using Q_LCD.Model.CircuitModel;
 using Q_LCD.Model.SegmentModel;
 using Q_LCD.Model.SimutlorData.IconBaseData;
@@ -35,14 +30,8 @@ using System.ComponentModel;
 using System.Collections.Specialized;
 using Point = System.Windows.Point;
 using Q_LCD.Core.Utilities;
-using Q_LCD.Core.Command;
-using Q_LCD.Core.UI.Converter;
 using System.Windows.Data;
-using Quaneno.Tools;
 using Q_LCD.Model.Image;
-using Quaneno.Tools.Extensions;
-using Q_LCD.Model.CustomSegment;
-using Q_LCD.Meters;
 
 
 namespace Q_LCD.ViewModel

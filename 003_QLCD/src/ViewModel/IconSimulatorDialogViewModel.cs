@@ -21,7 +21,6 @@ using System.Windows.Media.Imaging;
 using Quaneno.Qlcd.WCFService;
 using Quaneno.Qlcd.WCFService.Model;
 using Quaneno.Qlcd.WCFService.Service;
-using Quaneno.USBClassLibrary.NYDevices.ICE;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 

@@ -21,7 +21,6 @@ using Q_LCD.Core.Utilities;
 using Q_LCD.Dictionary;
 using Q_LCD.Model.Image;
 using Q_LCD.Model.Message;
-using Q_LCD.Model.Message.Event;
 using Q_LCD.Model.Project;
 using Q_LCD.Model.UndoRedo;
 using Q_LCD.Model.UndoRedo.Data;
@@ -214,14 +213,14 @@ namespace Q_LCD.ViewModel
             var lcdProject = DataService.GetProject();
             // In Icon mode a picture cannot exceed the screen's segment count in width or its
             // common count in height. Other modes cap both sides at 500 pixels.
-            var maxWidth = lcdProject.Mode == ScreenMode.Icon ? lcdProject.SegCount : 500;
-            var maxHeight = lcdProject.Mode == ScreenMode.Icon ? lcdProject.ComCount : 500;
+            var maxWidth = lcdProject.Mode == LcdMode.IconBased ? lcdProject.SegCount : 500;
+            var maxHeight = lcdProject.Mode == LcdMode.IconBased ? lcdProject.ComCount : 500;
             // The default is clamped before the dialog opens, so switching to a smaller Icon
             // screen never proposes a size above the new maximum. For example, a default of 32
             // with SegCount 20 becomes 20.
-            DefaultWidth = lcdProject.Mode == ScreenMode.Icon ? (DefaultWidth > lcdProject.SegCount ? lcdProject.SegCount : DefaultWidth) :
+            DefaultWidth = lcdProject.Mode == LcdMode.IconBased ? (DefaultWidth > lcdProject.SegCount ? lcdProject.SegCount : DefaultWidth) :
                 DefaultWidth;
-            DefaultHeight = lcdProject.Mode == ScreenMode.Icon ? (DefaultHeight > lcdProject.ComCount ? lcdProject.ComCount : DefaultHeight) :
+            DefaultHeight = lcdProject.Mode == LcdMode.IconBased ? (DefaultHeight > lcdProject.ComCount ? lcdProject.ComCount : DefaultHeight) :
                 DefaultHeight;
             var newName = GetImageNewName(lcdProject, ImageDatas);
             var imageSettingViewModel = new ImageSettingViewModel(DataService, DialogService, newName)
@@ -539,7 +538,7 @@ namespace Q_LCD.ViewModel
         /// </summary>
         private string GetImageNewName(LcdProjectModel project, ObservableCollection<ImageDataModel> imageDatas)
         {
-            var head = project.Mode == ScreenMode.Icon ? "P" : "S";
+            var head = project.Mode == LcdMode.IconBased ? "P" : "S";
             var init = true;
             var num = 1;
             string name = null;

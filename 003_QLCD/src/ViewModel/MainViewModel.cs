@@ -22,7 +22,6 @@ namespace Q_LCD.ViewModel
 
     using Model.Image;
     using Model.Message;
-    using Model.MoveElement.IconBased;
     using Model.Project;
     using Model.SentenceData;
     using Model.SentenceData.EffectSetting;
@@ -42,7 +41,6 @@ namespace Q_LCD.ViewModel
     using Quaneno.Qlcd.Image.FileReaderWriter.Image;
 
     using Q_LCD.Model.MatrixPlayListModel;
-    using Q_LCD.Model.Segment;
     using Q_LCD.Model.SegmentModel;
     using System.IO;
     using Quaneno.USBClassLibrary;
@@ -1075,7 +1073,7 @@ namespace Q_LCD.ViewModel
 
             //初始化
             var viewModel = new IconSimulatorDialogViewModel(demoDataService);
-            this.DialogService.ShowDialog<IconSimulatorDialog>(this, viewModel, isFocus: true);
+            this.DialogService.ShowDialog<IconSimulatorDialog>(this, viewModel, isSettingOwner: true);
 
             //刪除
             try
@@ -1105,7 +1103,7 @@ namespace Q_LCD.ViewModel
         {
             LoginViewModel viewModel = new LoginViewModel();
 
-            bool? dialogResult = this.DialogService.ShowDialog<LoginWindow>(this, viewModel, isFocus: true);
+            bool? dialogResult = this.DialogService.ShowDialog<LoginWindow>(this, viewModel, isSettingOwner: true);
             // Engineer mode is only set when the dialog returns true. A cancelled or closed login
             // leaves the current value unchanged.
             if (dialogResult != true)
@@ -1216,7 +1214,7 @@ namespace Q_LCD.ViewModel
                 }
 
                 var openMessage = new OpenFileMessage("Project File (*.lcdprj)|*.lcdprj", false);
-                this.DialogService.OpenFileDialog(this, openMessage);
+                this.DialogService.OpenFileDialog(this, openMessage, null);
                 if (openMessage.IsCancel)
                 {
                     return;
@@ -1307,7 +1305,7 @@ namespace Q_LCD.ViewModel
         private void SaveAsProject()
         {
             var saveMessage = new SaveFileMessage("Default.lcdprj", "Project File (*.lcdprj)|*.lcdprj", string.Empty);
-            this.DialogService.SaveFileDialog(this, saveMessage);
+            this.DialogService.SaveFileDialog(this, saveMessage, null);
             if (saveMessage.IsCancel)
             {
                 return;
@@ -1334,7 +1332,7 @@ namespace Q_LCD.ViewModel
             try
             {
                 var openMessage = new OpenFileMessage("Bin File (*.bin)|*.bin", false);
-                this.DialogService.OpenFileDialog(this, openMessage);
+                this.DialogService.OpenFileDialog(this, openMessage, null);
                 // Returns only if the dialog was cancelled and also gave no path. Otherwise
                 // FilePath[0] is read.
                 if (openMessage.IsCancel && openMessage.FilePath == null)
@@ -1352,7 +1350,7 @@ namespace Q_LCD.ViewModel
                 this.DownLoadBackgroundWorker.DoWork += this.DownLoadBackgroundWorker_DoWork;
                 this.DownLoadBackgroundWorker.RunWorkerCompleted += this.DownLoadBackgroundWorker_RunWorkerCompleted;
                 this.DownLoadBackgroundWorker.RunWorkerAsync(openMessage.FilePath[0]);
-                this.DialogService.ShowDialog<ProcessWindow>(this, viewModel, isFocus: true);
+                this.DialogService.ShowDialog<ProcessWindow>(this, viewModel, isSettingOwner: true);
                 // Clearing these after the dialog makes late progress callbacks return early in
                 // the progress handler.
                 this.ProcessWindowViewModel = null;
@@ -1383,7 +1381,7 @@ namespace Q_LCD.ViewModel
                 var dataService = (IDataService)this.DataService;
                 // Matrix projects get a generated grid simulator. Other modes use the main data
                 // service directly.
-                if (project != null && project.Mode == Q_LCD.Core.Enum.LcdMode.MatrixBased)
+                if (project != null && project.Mode == Q_LCD.Core.Enum.LcdMode.Matrix)
                 {
                     var com = project.ComCount;
                     var seg = project.SegCount;
@@ -1658,7 +1656,7 @@ namespace Q_LCD.ViewModel
             var directory = Path.GetDirectoryName(result);
 
             var saveMessage = new SaveFileMessage(fileName, "Source File (*.s)|*.s", directory);
-            service.SaveFileDialog(this, saveMessage);
+            service.SaveFileDialog(this, saveMessage, null);
             if (saveMessage.IsCancel)
             {
                 return string.Empty;

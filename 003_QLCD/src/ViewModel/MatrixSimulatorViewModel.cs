@@ -114,7 +114,7 @@ namespace Q_LCD.ViewModel
         {
             // Matrix size changes are applied only in LCD mode. Playback is stopped first, because
             // the worker draws into a bitmap sized by the old counts.
-            if (ProjectModel.Mode != ProjectMode.Lcd)
+            if (ProjectModel.Mode != LcdMode.Matrix)
                 return;
 
             if (e.PropertyName == "ComCount" || e.PropertyName == "SegCount")
@@ -1870,7 +1870,7 @@ namespace Q_LCD.ViewModel
             var project = DataService.GetProject();
             // Project-level changes refresh the playlist only in LCD mode, matching the guard in
             // projectModel_PropertyChanged.
-            if (project.Mode != ProjectMode.Lcd)
+            if (project.Mode != LcdMode.Matrix)
                 return;
 
             UpdatePlayListAll(false);

@@ -1,10 +1,8 @@
 using System.ComponentModel;
 using GalaSoft.MvvmLight;
-using Quaneno.Gui;
 using Q_LCD.Model;
 using Q_LCD.Model.Project;
 using Q_LCD.Service;
-using Q_LCD.Service.Control;
 
 namespace Q_LCD.ViewModel
 {

@@ -13,7 +13,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Q_LCD.Core.Enum;
 using Q_LCD.Core.Utilities;
-using Q_LCD.Model.Font;
 using Q_LCD.Model.Image;
 using Q_LCD.Model.Message;
 using Q_LCD.Model.TextMatrix;
@@ -398,7 +397,6 @@ namespace Q_LCD.ViewModel
             get { return _rectangleWidth; }
             set
             {
-                RaisePropertyChanging(nameof(RectangleWidth));
                 _rectangleWidth = value;
                 RaisePropertyChanged(nameof(RectangleWidth));
             }
@@ -410,7 +408,6 @@ namespace Q_LCD.ViewModel
             get { return _rectangleHeight; }
             set
             {
-                RaisePropertyChanging(nameof(RectangleHeight));
                 _rectangleHeight = value;
                 RaisePropertyChanged(nameof(RectangleHeight));
             }

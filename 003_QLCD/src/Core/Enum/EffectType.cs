@@ -47,5 +47,9 @@ namespace Q_LCD.Core.Enum
         [Description("ALL 1")]
         //该值必须是6,否则对于电台来说没有VF512_A这种类型(主控板使用)
         All1 = 6,
+        /// <summary>
+        /// No effect chosen yet
+        /// </summary>
+        UnDefined = -1,
     }
 }

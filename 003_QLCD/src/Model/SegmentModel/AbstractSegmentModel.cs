@@ -104,9 +104,6 @@ namespace Q_LCD.Model.SegmentModel
             get { return this._width; }
             set
             {
-                // Changing is raised before the write, so handlers can read the old width. Left
-                // and Top raise only Changed.
-                RaisePropertyChanging("Width");
                 this._width = value;
                 this.RaisePropertyChanged("Width");
             }
@@ -120,7 +117,6 @@ namespace Q_LCD.Model.SegmentModel
             get { return this._height; }
             set
             {
-                this.RaisePropertyChanging("Height");
                 this._height = value;
                 this.RaisePropertyChanged("Height");
             }

@@ -44,9 +44,6 @@ namespace Q_LCD.Model.SegmentModel
             get { return this.Source.Name; }
             set
             {
-                // Changing is raised before the write so listeners can read the old name.
-                this.RaisePropertyChanging("PathName");
-
                 this.Source.Name = value;
                 this.RaisePropertyChanged("PathName");
             }
@@ -58,7 +55,6 @@ namespace Q_LCD.Model.SegmentModel
             get { return this.Source.Height; }
             set
             {
-                this.RaisePropertyChanging("Height");
                 this.Source.Height = value;
                 this.RaisePropertyChanged("Height");
             }
@@ -69,7 +65,6 @@ namespace Q_LCD.Model.SegmentModel
             get { return this.Source.Width; }
             set
             {
-                this.RaisePropertyChanging("Width");
                 this.Source.Width = value;
                 this.RaisePropertyChanged("Width");
             }

@@ -1,8 +1,3 @@
-using Q_LCD.LanguageRessources;
-using Quaneno.Tools;
-using Class = Quaneno.Tools.Class;
-using Q_LCD.Common;
-using Q_LCD.Model.Character;
 
 namespace Q_LCD.Model.TextMatrix
 {

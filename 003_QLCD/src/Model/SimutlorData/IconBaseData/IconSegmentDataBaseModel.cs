@@ -131,19 +131,19 @@ namespace Q_LCD.Model.SimutlorData.IconBaseData
                 // ends up with the path-segment conversion.
                 if (item is ImageSegmentData)
                 {
-                    ui = segmentService.ConverToImageSegment(item, imageDatas);
+                    ui = segmentService.ConverToImageSegment(item, imageDatas, null);
                 }
                 if (item is UserSegmentData)
                 {
-                    ui = segmentService.ConvertToUserSegment(item);
+                    ui = segmentService.ConvertToUserSegment(item, null);
                 }
                 if (item is PathSegmentData)
                 {
-                    ui = segmentService.ConverToSinglePathSegment(item);
+                    ui = segmentService.ConverToSinglePathSegment(item, null);
                 }
                 else if (item is AbstractIconSegmentData)
                 {
-                    ui = segmentService.ConvertToPathSegment(item);
+                    ui = segmentService.ConvertToPathSegment(item, null);
                 }
                 // Items whose type matches no branch, or whose conversion returns null, are left
                 // out of the container.
