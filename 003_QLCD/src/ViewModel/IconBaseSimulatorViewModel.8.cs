@@ -26,57 +26,7 @@ namespace Q_LCD.ViewModel
 
     public partial class IconBaseSimulatorViewModel : ViewModelBase
     {
-        #region Fields
-        private IconBaseSimulatorModel _iconBaseSimulatoModel;
-        private Cursor _mouseCursor;
-        private bool _isCircuitMode;
-        private bool _isCircuitBtn;
-        private double _xCellSize; // 把長度單位換成 N 個mm to 1 
-        private double _yCellSize; // 把寬度單位換成 N 個mm to 1
-        private PinModel _selectPinModel;
-        private DataGrid _comSegDataGrid;
-        private Canvas _layoutCanvas;
-        private List<ElementLocation> _totalElementLocation;
-        private CircuitEditPointMode _editPointMode;
-        private PositionMode _positionMode;
-        private RelayCommand<MouseEventArgs> _circuitItemsControlMouseDownCommand;
-        private RelayCommand<MouseEventArgs> _circuitItemsControlMouseMoveCommand;
-        private RelayCommand<DragEventArgs> _circuitItemsControldropCommand;
-        private RelayCommand<DragEventArgs> _circuitItemsControldragOverCommand;
-        private RelayCommand<DragEventArgs> _circuitItemsControldragEnterCommand;
-        private RelayCommand<MouseEventArgs> _canvasMouseDownCommand;
-        private RelayCommand<MouseEventArgs> _canvasMouseMoveCommand;
-        private RelayCommand<MouseEventArgs> _canvasMouseUpCommand;
-        private RelayCommand<Grid> _printBtnCommand;
-        private RelayCommand _addPinCommand;
-        private RelayCommand _delPinCommand;
-        private RelayCommand _autoConnectCommand;
-        private RelayCommand _sortListCommand;
-        private RelayCommand _pointerCommand;
-        private readonly Cursor _relayPointCursor;
-        private readonly Cursor _connectPointCursor;
-        private double _layoutCanvasWidth;
-        private double _layoutCanvasHeight;
-        private bool _isComEnable;
-        private bool _isSegEnable;
-        private ObservableCollection<PinModel> _upPinModels;
-        private ObservableCollection<PinModel> _downPinModels;
-        private ObservableCollection<PinModel> _polyLines;
-        private ObservableCollection<Point> _elementPoints;
-        private ObservableCollection<EllipsePointModel> _selectPinModelPoints;
-        private ObservableCollection<CircuitAlertInfo> _pinAlertInfo;
-        private List<int> _segDisableList;
-        #endregion
-        #region Properties
-        public bool IsEnable { get; set; }
-
-        public bool IsHitIconItemsControl { get; set; }
-
-        public IconBaseSimulatorModel IconBaseSimulatoModel { get; set; }
-        #endregion
         #region InnerField
-        public ObservableCollection<FrameworkElement> Elements { get; set; }
-
         private string GetNewIconName(FrameworkElement element)
         {
             string initialName = "ICON";

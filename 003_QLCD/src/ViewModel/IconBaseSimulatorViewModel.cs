@@ -85,8 +85,6 @@ namespace Q_LCD.ViewModel
         //Copy & Paste
         private FrameworkElement _copyElement;
        
-        public bool IsCircuitMode { get; set; }
-        
         #region 命令
         private RelayCommand<DragEventArgs> _dropCommand;
         private RelayCommand _deleteImageCommand;
@@ -206,11 +204,11 @@ namespace Q_LCD.ViewModel
         }
 
         /// <summary>
-        /// 單元格長(比率)
+        /// 單元格長(比率), 把長度單位換成 N 個mm to 1
         /// </summary>
         private double _xCellSize;
         /// <summary>
-        /// 單元格寬(比率)
+        /// 單元格寬(比率), 把寬度單位換成 N 個mm to 1
         /// </summary>
         private double _yCellSize;
 
