@@ -78,8 +78,8 @@ namespace AutoUpdate.Service
 
     internal class UiService
     {
-        private const string FtpDomainName = "ftp.vendor.example";
-        private const string FtpIp = "172.16.200.7";
+        private readonly string FtpDomainName = System.Configuration.ConfigurationManager.AppSettings["FtpServer"] ?? "ftp.vendor.example";
+        private readonly string FtpIp = System.Configuration.ConfigurationManager.AppSettings["FtpServer"] ?? "172.16.200.7";
         private const string SoftwareDefaultFtpDirectory = "/DownLoad/Software/";
         private const string SzSoftwareFtpDirectory = "/SZDownload/Release_Client/";
         private const string ModuleDefaultFtpDirectory = "/DownLoad/Module/";
