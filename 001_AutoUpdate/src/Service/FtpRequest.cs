@@ -71,12 +71,7 @@ namespace AutoUpdate.Service
             {
                 var info = (DownloadFileInfo)e.Argument;
                 var address = info.FtpInfo.Address + info.AppInfo.ExeName;
-                long size;
-                using (var response = this.CreateRequest(info.FtpInfo, address, WebRequestMethods.Ftp.GetFileSize).GetResponse())
-                {
-                    size = response.ContentLength;
-                }
-
+                var size = this.GetFileSize(info.FtpInfo, address);
                 using (var response = this.CreateRequest(info.FtpInfo, address, WebRequestMethods.Ftp.DownloadFile).GetResponse())
                 using (var stream = response.GetResponseStream())
                 using (var file = File.Create(info.FilePath))
@@ -106,6 +101,22 @@ namespace AutoUpdate.Service
             catch (Exception ex)
             {
                 this.log.Write(ex.Message);
+            }
+        }
+
+        // -1 when the server does not tell (some refuse SIZE outside binary mode): no progress is reported then.
+        private long GetFileSize(FtpConnectInfo ftpInfo, string address)
+        {
+            try
+            {
+                using (var response = this.CreateRequest(ftpInfo, address, WebRequestMethods.Ftp.GetFileSize).GetResponse())
+                {
+                    return response.ContentLength;
+                }
+            }
+            catch (WebException)
+            {
+                return -1;
             }
         }
 
