@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Q_LCD.Core.Utilities;
 using Q_LCD.Model.CircuitModel;
 using Q_LCD.Model.SegmentModel;
