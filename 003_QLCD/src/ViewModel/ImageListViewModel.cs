@@ -17,6 +17,7 @@ using GalaSoft.MvvmLight.Messaging;
 using Quaneno.Qlcd.Image.FileReaderWriter.Image;
 using Quaneno.Qlcd.Image.Enum;
 using Q_LCD.Core.Enum;
+using Q_LCD.Core.Project;
 using Q_LCD.Core.Utilities;
 using Q_LCD.Dictionary;
 using Q_LCD.Model.Image;
@@ -613,32 +614,6 @@ namespace Q_LCD.ViewModel
             return format == "Bgra32" ? System.Windows.Media.PixelFormats.Bgra32 : System.Windows.Media.PixelFormats.Bgra32;
         }
 
-        private XElement ToolInformation(ToolVersionInfo toolVersion)
-        {
-            var ver = toolVersion;
-            return new XElement("ToolInformation", new XAttribute("Product", ver.Product), new XAttribute("Major", ver.Major), new XAttribute("Minor", ver.Minor), new XAttribute("Build", ver.Build), new XAttribute("Revision", ver.Revision),
-                new XAttribute("NyBuild", ver.NyBuild), new XAttribute("NyRevision", ver.NyRevision));
-        }
-        private XElement ImageDataElement(ImageDataModel imageDataModel, ToolVersionInfo toolVersion)
-        {
-            var imageByte = new ImageFileReader(imageDataModel.Source);
-            // The pixels are gzipped and then written as hyphen-separated hex.
-            // ReadImageDataElement reverses exactly these steps.
-            var imageData = BitConverter.ToString(GzipHelp.Compress(imageByte.Pixels));
-            // Format is written through PixelFormat.ToString, and on read it is compared against
-            // "Bgra32".
-            var element = new XElement("Image", new XAttribute("Width", imageByte.BitMapSource.PixelWidth), new XAttribute("Height", imageByte.BitMapSource.PixelHeight), new XAttribute("Format", imageByte.BitMapSource.Format), new XAttribute("DpiX",
-              imageByte.BitMapSource.DpiX), new XAttribute("DpiY", imageByte.BitMapSource.DpiY));
-            var toolVersionInfo = ToolInformation(toolVersion);
-            element.Add(toolVersionInfo);
-            var data = new XElement("Data", new XAttribute("IsCompress", true))
-            {
-                Value = imageData
-            };
-            element.Add(data);
-            return element;
-        }
-
         private bool CanExportImage() => SelectedItems != null && SelectedItems.Count > 0;
 
         private void ExportImageClick()
@@ -669,7 +644,7 @@ namespace Q_LCD.ViewModel
                 switch (ext)
                 {
                     case ".lcd":
-                        var newElement = ImageDataElement(dataModel, version);
+                        var newElement = LcdProjectWriter.ImageDataElement(dataModel.Source, version);
                         var newXml = new XDocument(newElement);
                         newXml.Save(filePath);
                         break;

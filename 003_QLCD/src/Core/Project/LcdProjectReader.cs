@@ -390,7 +390,7 @@ namespace Q_LCD.Core.Project
         /// </summary>
         /// <param name="imageDatasElement">影像資訊XML元素</param>
         /// <returns>影像資訊集合</returns>
-        private List<ImageData> GetAllImageData(XElement imageDatasElement)
+        internal List<ImageData> GetAllImageData(XElement imageDatasElement)
         {
             IEnumerable<XElement> imageDataElements = imageDatasElement.Elements("Image");
             List<ImageData> allImageData = new List<ImageData>();
@@ -945,7 +945,7 @@ namespace Q_LCD.Core.Project
         /// </summary>
         /// <param name="iconItemsElement">ICON模擬XML元素</param>
         /// <returns>ICON模擬資訊</returns>
-        private List<IIconSimutlorData> GetIconSimutlorData(XElement iconItemsElement)
+        internal List<IIconSimutlorData> GetIconSimutlorData(XElement iconItemsElement)
         {
             List<IIconSimutlorData> data = new List<IIconSimutlorData>();
             foreach (var item in iconItemsElement.Elements())
@@ -1122,6 +1122,23 @@ namespace Q_LCD.Core.Project
                     nData.SetSegmentInterval(interval);
                 }
             }
+            else if (data is PathSegmentData)
+            {
+                PathSegmentData pathData = data as PathSegmentData;
+                pathData.PathData = optionElement.Element("PathData")?.Value;
+                pathData.PathName = optionElement.Element("PathName")?.Value;
+            }
+            else if (data is UserSegmentData)
+            {
+                UserSegmentData userData = data as UserSegmentData;
+                XElement panelSizeElement = optionElement.Element("PanelSize");
+                userData.PanelWidth = GetValueToDouble(panelSizeElement?.Attribute("Width")?.Value);
+                userData.PanelHeight = GetValueToDouble(panelSizeElement?.Attribute("Height")?.Value);
+                foreach (var pathItem in optionElement.Element("PathSegments")?.Elements("PathSegmentData") ?? Enumerable.Empty<XElement>())
+                {
+                    userData.PathSegments.Add((PathSegmentData)SetDataValue(new PathSegmentData(), pathItem));
+                }
+            }
         }
 
         /// <summary>
@@ -1180,7 +1197,7 @@ namespace Q_LCD.Core.Project
             return iconStep;
         }
 
-        private double GetValueToDouble(string attributeValue)
+        internal double GetValueToDouble(string attributeValue)
         {
             try
             {
