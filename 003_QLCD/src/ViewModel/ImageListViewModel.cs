@@ -17,11 +17,11 @@ using GalaSoft.MvvmLight.Messaging;
 using Quaneno.Qlcd.Image.FileReaderWriter.Image;
 using Quaneno.Qlcd.Image.Enum;
 using Q_LCD.Core.Enum;
+using Q_LCD.Core.Project;
 using Q_LCD.Core.Utilities;
 using Q_LCD.Dictionary;
 using Q_LCD.Model.Image;
 using Q_LCD.Model.Message;
-using Q_LCD.Model.Message.Event;
 using Q_LCD.Model.Project;
 using Q_LCD.Model.UndoRedo;
 using Q_LCD.Model.UndoRedo.Data;
@@ -214,14 +214,14 @@ namespace Q_LCD.ViewModel
             var lcdProject = DataService.GetProject();
             // In Icon mode a picture cannot exceed the screen's segment count in width or its
             // common count in height. Other modes cap both sides at 500 pixels.
-            var maxWidth = lcdProject.Mode == ScreenMode.Icon ? lcdProject.SegCount : 500;
-            var maxHeight = lcdProject.Mode == ScreenMode.Icon ? lcdProject.ComCount : 500;
+            var maxWidth = lcdProject.Mode == LcdMode.IconBased ? lcdProject.SegCount : 500;
+            var maxHeight = lcdProject.Mode == LcdMode.IconBased ? lcdProject.ComCount : 500;
             // The default is clamped before the dialog opens, so switching to a smaller Icon
             // screen never proposes a size above the new maximum. For example, a default of 32
             // with SegCount 20 becomes 20.
-            DefaultWidth = lcdProject.Mode == ScreenMode.Icon ? (DefaultWidth > lcdProject.SegCount ? lcdProject.SegCount : DefaultWidth) :
+            DefaultWidth = lcdProject.Mode == LcdMode.IconBased ? (DefaultWidth > lcdProject.SegCount ? lcdProject.SegCount : DefaultWidth) :
                 DefaultWidth;
-            DefaultHeight = lcdProject.Mode == ScreenMode.Icon ? (DefaultHeight > lcdProject.ComCount ? lcdProject.ComCount : DefaultHeight) :
+            DefaultHeight = lcdProject.Mode == LcdMode.IconBased ? (DefaultHeight > lcdProject.ComCount ? lcdProject.ComCount : DefaultHeight) :
                 DefaultHeight;
             var newName = GetImageNewName(lcdProject, ImageDatas);
             var imageSettingViewModel = new ImageSettingViewModel(DataService, DialogService, newName)
@@ -539,7 +539,7 @@ namespace Q_LCD.ViewModel
         /// </summary>
         private string GetImageNewName(LcdProjectModel project, ObservableCollection<ImageDataModel> imageDatas)
         {
-            var head = project.Mode == ScreenMode.Icon ? "P" : "S";
+            var head = project.Mode == LcdMode.IconBased ? "P" : "S";
             var init = true;
             var num = 1;
             string name = null;
@@ -614,32 +614,6 @@ namespace Q_LCD.ViewModel
             return format == "Bgra32" ? System.Windows.Media.PixelFormats.Bgra32 : System.Windows.Media.PixelFormats.Bgra32;
         }
 
-        private XElement ToolInformation(ToolVersionInfo toolVersion)
-        {
-            var ver = toolVersion;
-            return new XElement("ToolInformation", new XAttribute("Product", ver.Product), new XAttribute("Major", ver.Major), new XAttribute("Minor", ver.Minor), new XAttribute("Build", ver.Build), new XAttribute("Revision", ver.Revision),
-                new XAttribute("NyBuild", ver.NyBuild), new XAttribute("NyRevision", ver.NyRevision));
-        }
-        private XElement ImageDataElement(ImageDataModel imageDataModel, ToolVersionInfo toolVersion)
-        {
-            var imageByte = new ImageFileReader(imageDataModel.Source);
-            // The pixels are gzipped and then written as hyphen-separated hex.
-            // ReadImageDataElement reverses exactly these steps.
-            var imageData = BitConverter.ToString(GzipHelp.Compress(imageByte.Pixels));
-            // Format is written through PixelFormat.ToString, and on read it is compared against
-            // "Bgra32".
-            var element = new XElement("Image", new XAttribute("Width", imageByte.BitMapSource.PixelWidth), new XAttribute("Height", imageByte.BitMapSource.PixelHeight), new XAttribute("Format", imageByte.BitMapSource.Format), new XAttribute("DpiX",
-              imageByte.BitMapSource.DpiX), new XAttribute("DpiY", imageByte.BitMapSource.DpiY));
-            var toolVersionInfo = ToolInformation(toolVersion);
-            element.Add(toolVersionInfo);
-            var data = new XElement("Data", new XAttribute("IsCompress", true))
-            {
-                Value = imageData
-            };
-            element.Add(data);
-            return element;
-        }
-
         private bool CanExportImage() => SelectedItems != null && SelectedItems.Count > 0;
 
         private void ExportImageClick()
@@ -670,7 +644,7 @@ namespace Q_LCD.ViewModel
                 switch (ext)
                 {
                     case ".lcd":
-                        var newElement = ImageDataElement(dataModel, version);
+                        var newElement = LcdProjectWriter.ImageDataElement(dataModel.Source, version);
                         var newXml = new XDocument(newElement);
                         newXml.Save(filePath);
                         break;
