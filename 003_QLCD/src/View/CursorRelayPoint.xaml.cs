@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Q_LCD.View
+{
+    /// <summary>
+    /// A small drawing that CursorHelper.CreateCursor turns into the circuit editor's cursor.
+    /// </summary>
+    public partial class CursorRelayPoint : UserControl
+    {
+        public CursorRelayPoint()
+        {
+            InitializeComponent();
+        }
+    }
+}
