@@ -17,7 +17,7 @@ namespace Q_LCD.Core.ValueConverter
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value is bool isChecked && isChecked ? Enum.Parse(targetType, (string)parameter) : Binding.DoNothing;
+            return value is bool isChecked && isChecked ? System.Enum.Parse(targetType, (string)parameter) : Binding.DoNothing;
         }
     }
 }
