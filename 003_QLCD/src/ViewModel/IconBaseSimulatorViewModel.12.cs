@@ -303,8 +303,21 @@ namespace Q_LCD.ViewModel
             Point point2 = point0.X < point1.X ? point0 : point1;
             Point point3 = point0.X < point1.X ? point1 : point0;
             List<Point> list1 = new List<Point>() { point2 };
-            // This is the slope of the line. If both X values are equal, the division gives
-            // infinity or NaN and only the two endpoints end up in the list.
+            // A steep or vertical line takes one point per integer Y instead, so no cell between
+            // its ends is skipped.
+            if (Math.Abs(point3.Y - point2.Y) > Math.Abs(point3.X - point2.X))
+            {
+                Point top = point2.Y < point3.Y ? point2 : point3;
+                Point bottom = point2.Y < point3.Y ? point3 : point2;
+                double inverse = (bottom.X - top.X) / (bottom.Y - top.Y);
+                for (int y = (int)top.Y; y < (int)bottom.Y; y++)
+                {
+                    list1.Add(new Point(Math.Floor(inverse * (y - top.Y) + top.X), y));
+                }
+                list1.Add(bottom);
+                return list1;
+            }
+            // This is the slope of the line.
             double num = (point2.Y - point3.Y) / (point2.X - point3.X);
             // One point is added per integer X from the left end up to, but not including, the
             // right end's integer X. Y is rounded down. For example, from (0,0) to (3,3) the list
