@@ -234,7 +234,7 @@ namespace Q_LCD.ViewModel
                         {
                             LcdDriver = pinModel.LcdDriver == LcdDriver.Common ? LcdDriver.Segment : LcdDriver.Common,
                             Index = pinModel.LcdDriver == LcdDriver.Common ? vm.SegIndex : vm.ComIndex,
-                            BackgroudBrush = PinModel.GetLcdDriverColor(pinModel.LcdDriver)
+                            BackgroudBrush = PinModel.GetLcdDriverColor(pinModel.LcdDriver == LcdDriver.Common ? LcdDriver.Segment : LcdDriver.Common)
                         };
                        var containedPinModels = GetDriverPinModels(currentPinModel.LcdDriver);
                         var dicNew = new KeyValuePair<PinModel, List<ElementLocation>>(currentPinModel, addElementLocations);
