@@ -1,4 +1,3 @@
-
 namespace Q_LCD.Model.TextMatrix
 {
     internal partial class LcdTextMatrix
