@@ -280,6 +280,9 @@ namespace Q_LCD.ViewModel
                 SegPinModels.Count > 0 &&
                 CheckReloadData(model))
             {
+                // AddPin, DelPin and AutoConnect route against the same element set as after a
+                // full build.
+                _totalElementLocation = new SegmentService().GetElementsLocation(model.Elements);
                 Reload();
                 return;
             }
