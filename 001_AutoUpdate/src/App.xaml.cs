@@ -8,15 +8,10 @@ namespace AutoUpdate
     using AutoUpdate.Service;
 
     /// <summary>
-    /// The updater's start. Arguments: "name version [Build: n.n]" [-check] [-open path].
+    /// The updater's start. Arguments: "name version [Build: n.n]" [-check] [-open path]; the updater reads no file to open.
     /// </summary>
     public partial class App : Application
     {
-        /// <summary>
-        /// The file given with -open.
-        /// </summary>
-        public string FileToOpen { get; private set; }
-
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
@@ -26,9 +21,6 @@ namespace AutoUpdate
                 this.Shutdown();
                 return;
             }
-
-            var open = Array.IndexOf(e.Args, "-open");
-            this.FileToOpen = open > 0 && open + 1 < e.Args.Length ? e.Args[open + 1] : null;
 
             var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Quaneno", "AutoUpdate");
             var uiService = new UiService(new ServiceContainer(new FileLogger(Path.Combine(folder, "AutoUpdate.log"))));
