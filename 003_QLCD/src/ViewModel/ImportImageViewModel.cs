@@ -9,7 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Quaneno.Qlcd.Image.Converter;
 using Quaneno.Qlcd.Image.Enum;
 using Quaneno.Qlcd.Image.FileReaderWriter.Image;

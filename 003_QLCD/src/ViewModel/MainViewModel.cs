@@ -18,7 +18,7 @@ namespace Q_LCD.ViewModel
     using Dictionary;
 
     using GalaSoft.MvvmLight;
-    using GalaSoft.MvvmLight.Command;
+    using GalaSoft.MvvmLight.CommandWpf;
 
     using Model.Image;
     using Model.Message;

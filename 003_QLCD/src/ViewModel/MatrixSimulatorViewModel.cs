@@ -2,7 +2,7 @@ using GalaSoft.MvvmLight;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System.ComponentModel;
 using Q_LCD.Model.SimutlorData.MartixData;
 using System.Windows.Media.Imaging;
