@@ -162,10 +162,12 @@ namespace Q_LCD.ViewModel
 
         /// <summary>
         /// Sends the selected step, or null when nothing is selected, to other view models under
-        /// the "SelectionStepChange" token.
+        /// the "SelectionStepChange" token. A selection change that bubbles up from a cell's
+        /// drop-down is not a change of the selected step.
         /// </summary>
         private void SelectionChangedEvent(SelectionChangedEventArgs e)
         {
+            if (!(e.Source is DataGrid)) return;
             var message = new SelectStepMessage((e.Source as DataGrid)?.SelectedItem as MartixStepModel);
             Messenger.Default.Send(new NotificationMessage<SelectStepMessage>(this,message, "SelectionStepChange"));
 
