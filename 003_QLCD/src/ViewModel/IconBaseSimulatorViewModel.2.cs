@@ -9,7 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Q_LCD.Model.SegmentModel;
 using Q_LCD.Model.SimutlorData.IconBaseData;
 using Q_LCD.Model.UndoRedo;

@@ -15,7 +15,7 @@ namespace Q_LCD.ViewModel
     using System.Windows.Media;
     using System.Windows.Media.Animation;
     using GalaSoft.MvvmLight;
-    using GalaSoft.MvvmLight.Command;
+    using GalaSoft.MvvmLight.CommandWpf;
     using Q_LCD.Core.Enum;
     using Q_LCD.Core.Utilities;
     using Q_LCD.Model.CircuitModel;

@@ -14,7 +14,7 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Linq;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Q_LCD.Core.Enum;
 using Q_LCD.Model.CircuitModel;
 using Q_LCD.Model.SegmentModel;
@@ -307,6 +307,7 @@ namespace Q_LCD.ViewModel
             // undo or project changes.
             if (DataService == null) return;
             DataService.ImagFilesCollectionChangedDataEvent += DataService_ImagFilesCollectionChangedDataEvent;
+            DataService.SegmentFilesCollectionChangedDataEvent += DataService_SegmentFilesCollectionChangedDataEvent;
             DataService.ProjectComSegValueChangedEvent += Service_ProjectComSegValueChangedEvent;
             DataService.ProjectChangedEvent += Service_ProjectChangedEvent;
 
