@@ -773,6 +773,8 @@ namespace Q_LCD.ViewModel
 
             bool isCtrlDown = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl);
             ItemsControl itemsControl = e.Source as ItemsControl;
+            // The panel takes keyboard focus, as after a drop, so Delete, the arrows and Ctrl+C/V reach it.
+            itemsControl?.Focus();
             Point panelPoint = e.GetPosition(itemsControl);
             double panelWidth = PanelWidth;
             double panelHeight = PanelHeight;
