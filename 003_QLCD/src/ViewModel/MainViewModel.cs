@@ -190,6 +190,11 @@ namespace Q_LCD.ViewModel
         private RelayCommand _softwareSimulatorCommand;
 
         /// <summary>
+        /// The external simulator command.
+        /// </summary>
+        private RelayCommand _namePipeSimulatorCommand;
+
+        /// <summary>
         /// The re do button command.
         /// </summary>
         private RelayCommand _redoBtnCommand;
@@ -877,6 +882,17 @@ namespace Q_LCD.ViewModel
         }
 
         /// <summary>
+        /// Gets the command that opens the simulator driven by the external simulator's pipe.
+        /// </summary>
+        public ICommand NamePipeSimulatorCommand
+        {
+            get
+            {
+                return this._namePipeSimulatorCommand ?? (this._namePipeSimulatorCommand = new RelayCommand(this.NamePipeSimulator));
+            }
+        }
+
+        /// <summary>
         ///  取得清單TabControl選擇命令。
         /// </summary>
         public ICommand ListTabControlSelectedCommand
@@ -1084,6 +1100,27 @@ namespace Q_LCD.ViewModel
             {
                 var message = ex.Message;
             }
+        }
+
+        /// <summary>
+        /// Opens the simulator on the current project, its segments lit by the RAM image that the
+        /// external simulator sends over the pipe; the menu item stays disabled while it is open.
+        /// </summary>
+        private void NamePipeSimulator()
+        {
+            this.IsSimulatorEnable = false;
+            var project = this.DataService.GetProject();
+            var dataService = project != null && project.Mode == Q_LCD.Core.Enum.LcdMode.Matrix
+                ? MartixSimulatorAutogen(project.ComCount, project.SegCount)
+                : this.DataService;
+            var viewModel = new IconSimulatorDialogViewModel(dataService, new Quaneno.Qlcd.WCFService.NamePipeClient());
+            this.IconSimulatorDialogViewModel = viewModel;
+            viewModel.ClosedWindowEvent += (o, e) =>
+            {
+                this.IsSimulatorEnable = true;
+                this.IconSimulatorDialogViewModel = null;
+            };
+            this.DialogService.Show<IconSimulatorDialog>(this, viewModel);
         }
 
         /// <summary>
