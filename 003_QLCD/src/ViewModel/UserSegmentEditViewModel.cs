@@ -74,16 +74,18 @@ namespace Q_LCD.ViewModel
             if (e.Sender is IconDefaultListViewModel)
             {
                 SelectIconSegmentMessage message = e.Content;
+                if (UserSegmentSource != null)
+                {
+                    // Unsubscribes from the old collection and its shapes before dropping it, so
+                    // removed layouts stop marking the current one dirty.
+                    UserSegmentSource.Segments.CollectionChanged -= Segments_CollectionChanged;
+                    foreach (var item in UserSegmentSource.Segments)
+                        item.PropertyChanged -= Model_PropertyChanged;
+                    UserSegmentSource = null;
+                }
                 if (!IsSupportEdit(message))
                 {
                     CustomSegmentSource = null;
-                    if (UserSegmentSource != null)
-                    {
-                        // Unsubscribes from the old collection before dropping it, so removed
-                        // layouts stop marking the current one dirty.
-                        UserSegmentSource.Segments.CollectionChanged -= Segments_CollectionChanged;
-                        UserSegmentSource = null;
-                    }
                     IsEnable = false;
                 }
                 else
@@ -98,9 +100,11 @@ namespace Q_LCD.ViewModel
 
                     CustomSegmentSource = customSegmentView;
                     UserSegmentSource = userSegmentModel;
-                    // Whenever a new source is selected, the handler is attached here and detached
-                    // in the branch above.
+                    // Whenever a new source is selected, the handlers are attached here and detached
+                    // above before the next selection.
                     userSegmentModel.Segments.CollectionChanged += Segments_CollectionChanged;
+                    foreach (var item in userSegmentModel.Segments)
+                        item.PropertyChanged += Model_PropertyChanged;
                     IsEnable = true;
                 }
             }
@@ -116,11 +120,29 @@ namespace Q_LCD.ViewModel
             switch (e.Action)
             {
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
+                    foreach (AbstractSegmentModel item in e.NewItems)
+                        item.PropertyChanged += Model_PropertyChanged;
+                    (CustomSegmentSource.DataContext as CustomSegmentModel).IsDirty = true;
+                    break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
+                    foreach (AbstractSegmentModel item in e.OldItems)
+                        item.PropertyChanged -= Model_PropertyChanged;
                     (CustomSegmentSource.DataContext as CustomSegmentModel).IsDirty = true;
                     break;
 
             }
+        }
+
+        /// <summary>
+        /// A change to the selection box is not an edit. Any other property change of a shape
+        /// marks the icon as unsaved.
+        /// </summary>
+        private void Model_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "IsShowAdorner")
+                return;
+
+            (CustomSegmentSource.DataContext as CustomSegmentModel).IsDirty = true;
         }
 
         /// <summary>
