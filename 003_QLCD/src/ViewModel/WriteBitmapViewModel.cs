@@ -1398,11 +1398,11 @@ namespace Q_LCD.ViewModel
             if (!IsRectangleShowAdorner) return;
             var newSize = e.NewSize;
             var preSize = e.PreviousSize;
+            // A new floating selection (text, paste) is already sized to its bitmap, so its first
+            // layout is no resize.
+            if (newSize == new Size(SelectBitmap.Width * BitmapScaleSize, SelectBitmap.Height * BitmapScaleSize)) return;
             var newBitmap = ResizeImage(SelectBitmap, newSize, preSize);
             SelectBitmap = newBitmap;
-            // The rectangle shows the selection through its brush, so the brush must be rebuilt
-            // whenever SelectBitmap is replaced.
-            RectangleFill = new ImageBrush(SelectBitmap);
         }
         private RelayCommand<SizeChangedEventArgs> _rectangleSizeChangeCommand;
         #endregion SelectBitmap SizeChange
