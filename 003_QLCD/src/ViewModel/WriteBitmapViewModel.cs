@@ -1403,6 +1403,7 @@ namespace Q_LCD.ViewModel
             if (newSize == new Size(SelectBitmap.Width * BitmapScaleSize, SelectBitmap.Height * BitmapScaleSize)) return;
             var newBitmap = ResizeImage(SelectBitmap, newSize, preSize);
             SelectBitmap = newBitmap;
+            RectangleFill = new ImageBrush(SelectBitmap);
         }
         private RelayCommand<SizeChangedEventArgs> _rectangleSizeChangeCommand;
         #endregion SelectBitmap SizeChange
