@@ -118,7 +118,10 @@ namespace QLCD.Tests.Project
             Assert.Equal(LcdMode.IconBased, settings.Mode);
             var items = ReadIconItems(XDocument.Load(path).Root.Element("SimultorGroup").Element("IconSimultor"));
             var steps = items.SelectMany(item => item.MappingCollection.Cast<IconStep>()).ToList();
-            Assert.NotEmpty(steps);
+            // IconSimulatorDialogViewModel's demo lights COM0 SEG0-11 (ring), COM1 SEG0-2 (indicators) and
+            // SEG3-9 (hundreds), COM2 SEG0-6 (tens) and COM3 SEG0-6 (units).
+            var lit = new[] { 12, 10, 7, 7 }.SelectMany((count, com) => Enumerable.Range(0, count).Select(seg => ((int?)com, (int?)seg)));
+            Assert.Subset(new HashSet<(int?, int?)>(steps.Select(step => (step.ComIndex, step.SegIndex))), new HashSet<(int?, int?)>(lit));
             Assert.All(steps, step => Assert.True(step.ComIndex < settings.ComCount && step.SegIndex < settings.SegCount));
             Assert.Equal(steps.Count, steps.Select(step => (step.ComIndex, step.SegIndex)).Distinct().Count());
         }
