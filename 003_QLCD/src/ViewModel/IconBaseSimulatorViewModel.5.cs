@@ -427,13 +427,13 @@ namespace Q_LCD.ViewModel
                 List<IconComSegStepModel> needSetUseModel = new List<IconComSegStepModel>();
 
                 // This must run before RowCount and ColumnCount are changed. Cells outside the new
-                // bounds are found by their (row, column) key while they are still in PathModels.
-                // For example, shrinking 4x5 to 3x5 collects every cell whose row index is 3.
+                // bounds are found by their (column, row) key while they are still in PathModels.
+                // For example, shrinking 5x7 to 3 columns collects every cell whose column index is 3 or 4.
                 if (rowValue < matrixModel.RowCount || columnValue < matrixModel.ColumnCount)
                 {
                     foreach (var pair in segModels.Where((firstPair) =>
                     {
-                        return firstPair.Key.Item1 >= rowValue || firstPair.Key.Item2 >= columnValue;
+                        return firstPair.Key.Item1 >= columnValue || firstPair.Key.Item2 >= rowValue;
                     }).Select((selectPair) => { return selectPair.Key; }).ToList())
                     {
                         SegmentModel.PathSegmentModel pathModel = segModels[pair];
