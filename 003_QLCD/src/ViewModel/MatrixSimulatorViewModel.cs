@@ -117,7 +117,8 @@ namespace Q_LCD.ViewModel
             if (ProjectModel.Mode != LcdMode.Matrix)
                 return;
 
-            if (e.PropertyName == "ComCount" || e.PropertyName == "SegCount")
+            // A switch to Matrix also resizes, since counts changed in another mode were skipped.
+            if (e.PropertyName == "ComCount" || e.PropertyName == "SegCount" || e.PropertyName == "Mode")
             {
                 OnStopClick();
                 var lcdProject = ProjectModel;
