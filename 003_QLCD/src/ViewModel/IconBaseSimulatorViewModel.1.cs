@@ -29,10 +29,17 @@ namespace Q_LCD.ViewModel
             pinModels.Remove(pinModel);
 
             // The order the elements already have is kept, so a reordered list is routed as given.
-            var elementLocations = Sort(pinModel.ElemetnLocations, pinModel.LcdDriver, pinModel.Poistion, false);
+            var elementLocations = pinModel.ElemetnLocations.ToList();
             ConnectPinModel(pinModel, elementLocations, _totalElementLocation, new Size(PanelWidth, PanelHeight), pinModels);
 
             CheckHitPinModel(pinModel, pinModels);
+
+            // The points shown for hand editing follow the new route.
+            if (pinModel == SelectPinModel)
+            {
+                SelectPinModelPoints.Clear();
+                AddSelectPinModelPoints();
+            }
         }
 
         /// <summary>
@@ -230,24 +237,19 @@ namespace Q_LCD.ViewModel
         /// <param name="elementLocations">元素</param>
         /// <param name="lcdDriver">驅動類型</param>
         /// <param name="position">引腳的方向</param>
-        /// <param name="isSort">false時保留原本的順序</param>
-        private List<ElementLocation> Sort(List<ElementLocation> elementLocations, LcdDriver lcdDriver, Position position, bool isSort = true)
+        /// <param name="isReverse">true時從離引腳最遠的元素開始</param>
+        private List<ElementLocation> Sort(List<ElementLocation> elementLocations, LcdDriver lcdDriver, Position position, bool isReverse = false)
         {
-            if (!isSort)
-            {
-                return elementLocations.ToList();
-            }
-
             // A Common line runs along a row and a Segment line along a column; each starts at the
-            // element nearest the pin's side.
+            // element nearest the pin's side, or the farthest when reversed.
             if (lcdDriver == LcdDriver.Common)
             {
-                return position == Position.Right
+                return (position == Position.Right) != isReverse
                     ? elementLocations.OrderByDescending(location => location.GetConnectPoint().X).ThenBy(location => location.GetConnectPoint().Y).ToList()
                     : elementLocations.OrderBy(location => location.GetConnectPoint().X).ThenBy(location => location.GetConnectPoint().Y).ToList();
             }
 
-            return position == Position.Down
+            return (position == Position.Down) != isReverse
                 ? elementLocations.OrderByDescending(location => location.GetConnectPoint().Y).ThenBy(location => location.GetConnectPoint().X).ToList()
                 : elementLocations.OrderBy(location => location.GetConnectPoint().Y).ThenBy(location => location.GetConnectPoint().X).ToList();
         }
@@ -320,7 +322,7 @@ namespace Q_LCD.ViewModel
             var pinModels = GetDriverPinModels(pinModel.LcdDriver).ToList();
             pinModels.Remove(pinModel);
 
-            var locations = Sort(pinModel.ElemetnLocations, pinModel.LcdDriver, pinModel.Poistion, false);
+            var locations = pinModel.ElemetnLocations.ToList();
             ConnectPinModel(pinModel, locations, _totalElementLocation, panelSize, pinModels);
 
             CheckHitPinModel(pinModel, pinModels);
@@ -331,10 +333,9 @@ namespace Q_LCD.ViewModel
         /// </summary>
         /// <param name="pin">引腳</param>
         /// <param name="config">面板資訊</param>
-        /// <param name="modePinConnectInfos">同驅動類型已連接的引腳</param>
-        /// <param name="cantUseList">不可相交的引腳</param>
+        /// <param name="modePinConnectInfos">同驅動類型已連接的引腳,不可相交</param>
         private PinConnectInfo GetPinConnectInfo(PinInfo pin, PinBackgroudWorkConfig config,
-            List<PinConnectInfo> modePinConnectInfos, List<PinConnectInfo> cantUseList)
+            List<PinConnectInfo> modePinConnectInfos)
         {
             var panelInfo = config.PanelInfo;
 
@@ -346,7 +347,7 @@ namespace Q_LCD.ViewModel
                 startPoint,
                 config.Elementes,
                 panelInfo.PanelSize,
-                cantUseList.Select(info => info.Points).ToList());
+                modePinConnectInfos.Select(info => info.Points).ToList());
 
             var connectInfos = ConnectElementPoints(connectConfig, _initializeBackgroundWorker);
             if (_initializeBackgroundWorker != null && _initializeBackgroundWorker.CancellationPending)

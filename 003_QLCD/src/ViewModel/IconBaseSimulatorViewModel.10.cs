@@ -281,8 +281,12 @@ namespace Q_LCD.ViewModel
                 CheckReloadData(model))
             {
                 // AddPin, DelPin and AutoConnect route against the same element set as after a
-                // full build.
-                _totalElementLocation = new SegmentService().GetElementsLocation(model.Elements);
+                // full build: the pins' own locations, found by element, with their element points.
+                var pinLocations = ComPinModels.Concat(SegPinModels).SelectMany(pin => pin.ElemetnLocations).ToList();
+                _totalElementLocation = new SegmentService().GetElementsLocation(model.Elements)
+                    .Select(location => pinLocations.FirstOrDefault(pinLocation => pinLocation.Element == location.Element) ?? location)
+                    .ToList();
+                SelectElementPoint(_totalElementLocation, layOutCanvas);
                 Reload();
                 return;
             }

@@ -536,12 +536,9 @@ namespace Q_LCD.ViewModel
                 {
                     return null;
                 }
-                // Each new pin must avoid both earlier modes' paths and the paths already built
-                // for this mode.
-                List<PinConnectInfo> cantUseList = totalPinInfo.ToList();
-                cantUseList.AddRange(modePinConnectInfos);
-               
-                PinConnectInfo pinConnectInfo = GetPinConnectInfo(item, config, modePinConnectInfos, cantUseList);
+                // Each new pin must avoid the paths already built for this mode; the other mode's
+                // paths run through the same elements.
+                PinConnectInfo pinConnectInfo = GetPinConnectInfo(item, config, modePinConnectInfos);
                 if (pinConnectInfo != null)
                 {
                     modePinConnectInfos.Add(pinConnectInfo);

@@ -751,54 +751,7 @@ namespace Q_LCD.ViewModel
                     }
                 }
 
-                var allElementPointEnableByPin = this.SelectPinModel.ElemetnLocations.Select(location => Tuple.Create(location, location.GetConnectPoint()));
-                var allElementPointEnableByPinList = allElementPointEnableByPin.ToList();
-                var currentPinModel = this.SelectPinModel;
-                var pinModelPoints = currentPinModel.Points.ToList();
-                // The first point of a pin's polyline is the pin itself, so it gets no edit
-                // ellipse.
-                if (pinModelPoints.Count > 0)
-                {
-                    pinModelPoints.RemoveAt(0); //Remove Pin Point
-                }
-
-                foreach (var point in pinModelPoints)
-                {
-                    var result = false;
-                    ElementLocation enabelElementLocation = null;
-                    foreach (var enableElementPoint in allElementPointEnableByPinList)
-                    {
-                        // A polyline point counts as an element point only when it equals the
-                        // connect point of one of this pin's elements. All other points are relay
-                        // points. If several elements match, the last one wins.
-                        if (enableElementPoint.Item2 == point)
-                        {
-                            //有匹配的 表現出Element Point
-                            result = true;
-                            enabelElementLocation = enableElementPoint.Item1;
-                        }
-                    }
-                    var selectPinModelPoint = new EllipsePointModel()
-                    {
-                        Left = point.X,
-                        Top = point.Y,
-                        IsElementPoint = result
-                    };
-                    if (result)
-                    {
-                        var imageElement = enabelElementLocation.Element.DataContext as ISegmentDataModel;
-                        if (imageElement != null)
-                        {
-                            var groupModel = imageElement.GetGroupModel();
-
-                            // Ungrouped elements are drawn in DeepSkyBlue, and grouped ones take
-                            // their group's colour, so points of the same group look alike.
-                            selectPinModelPoint.ElementPointColor = groupModel == null ? Brushes.DeepSkyBlue : groupModel.GroupColor;
-                        }
-                    }
-
-                    SelectPinModelPoints.Add(selectPinModelPoint);
-                }
+                this.AddSelectPinModelPoints();
             }
             else if (e.RightButton == MouseButtonState.Pressed)
             {
@@ -821,6 +774,61 @@ namespace Q_LCD.ViewModel
                 // A right click only disables the pin and never leaves it selected, so edit mode
                 // ends.
                 this.SelectPinModel = null;
+            }
+        }
+
+        /// <summary>
+        /// 顯示選取引腳上可編輯的點
+        /// </summary>
+        private void AddSelectPinModelPoints()
+        {
+            var allElementPointEnableByPin = this.SelectPinModel.ElemetnLocations.Select(location => Tuple.Create(location, location.GetConnectPoint()));
+            var allElementPointEnableByPinList = allElementPointEnableByPin.ToList();
+            var currentPinModel = this.SelectPinModel;
+            var pinModelPoints = currentPinModel.Points.ToList();
+            // The first point of a pin's polyline is the pin itself, so it gets no edit
+            // ellipse.
+            if (pinModelPoints.Count > 0)
+            {
+                pinModelPoints.RemoveAt(0); //Remove Pin Point
+            }
+
+            foreach (var point in pinModelPoints)
+            {
+                var result = false;
+                ElementLocation enabelElementLocation = null;
+                foreach (var enableElementPoint in allElementPointEnableByPinList)
+                {
+                    // A polyline point counts as an element point only when it equals the
+                    // connect point of one of this pin's elements. All other points are relay
+                    // points. If several elements match, the last one wins.
+                    if (enableElementPoint.Item2 == point)
+                    {
+                        //有匹配的 表現出Element Point
+                        result = true;
+                        enabelElementLocation = enableElementPoint.Item1;
+                    }
+                }
+                var selectPinModelPoint = new EllipsePointModel()
+                {
+                    Left = point.X,
+                    Top = point.Y,
+                    IsElementPoint = result
+                };
+                if (result)
+                {
+                    var imageElement = enabelElementLocation.Element.DataContext as ISegmentDataModel;
+                    if (imageElement != null)
+                    {
+                        var groupModel = imageElement.GetGroupModel();
+
+                        // Ungrouped elements are drawn in DeepSkyBlue, and grouped ones take
+                        // their group's colour, so points of the same group look alike.
+                        selectPinModelPoint.ElementPointColor = groupModel == null ? Brushes.DeepSkyBlue : groupModel.GroupColor;
+                    }
+                }
+
+                SelectPinModelPoints.Add(selectPinModelPoint);
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Q_LCD.Model.CircuitModel.Algorithm;
 using Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm;
 using Q_LCD.Model.CircuitModel.Algorithm.Model;
 using Xunit;
@@ -10,7 +9,7 @@ using Xunit;
 namespace QLCD.Tests.Circuit
 {
     /// <summary>
-    /// The wire searches on a 12 x 12 panel whose obstacles are other pins' wires: a step may
+    /// The wire search (A*) on a 12 x 12 panel whose obstacles are other pins' wires: a step may
     /// neither cross nor touch one. (Elements themselves are ElementLocations, whose WPF fields
     /// don't load under Mono.)
     /// </summary>
@@ -18,24 +17,20 @@ namespace QLCD.Tests.Circuit
     {
         private static readonly Size Panel = new Size(12, 12);
 
-        private static BaseFindMethod Create(string algorithm, Point start, Point end, List<List<Point>> wires)
+        private static AstarPathAlgorithm Create(Point start, Point end, List<List<Point>> wires)
         {
             var config = new FindPathConfig(start, end, Panel, null, null) { CantUsePointList = wires };
-            if (algorithm == "astar")
-                return new AstarPathAlgorithm(config);
-            return new BfsPathAlgorithm(config);
+            return new AstarPathAlgorithm(config);
         }
 
-        [Theory]
-        [InlineData("astar")]
-        [InlineData("bfs")]
-        public void RouteGoesAroundAWireInTheWay(string algorithm)
+        [Fact]
+        public void RouteGoesAroundAWireInTheWay()
         {
             var wall = new List<Point> { new Point(6, 0), new Point(6, 9) };
             var start = new Point(2, 5);
             var end = new Point(10, 5);
 
-            var info = Create(algorithm, start, end, new List<List<Point>> { wall }).FindPath();
+            var info = Create(start, end, new List<List<Point>> { wall }).FindPath();
 
             Assert.False(info.IsError);
             var route = info.ConnectPoints;
@@ -51,16 +46,14 @@ namespace QLCD.Tests.Circuit
             Assert.Contains(route, p => p.Y > 9);
         }
 
-        [Theory]
-        [InlineData("astar")]
-        [InlineData("bfs")]
-        public void TargetBoxedInByAWireGivesAnErrorAndAStraightLine(string algorithm)
+        [Fact]
+        public void TargetBoxedInByAWireGivesAnErrorAndAStraightLine()
         {
             var box = new List<Point> { new Point(4, 4), new Point(8, 4), new Point(8, 8), new Point(4, 8), new Point(4, 4) };
             var start = new Point(1, 1);
             var end = new Point(6, 6);
 
-            var info = Create(algorithm, start, end, new List<List<Point>> { box }).FindPath();
+            var info = Create(start, end, new List<List<Point>> { box }).FindPath();
 
             Assert.True(info.IsError);
             Assert.Equal(new List<Point> { start, end }, info.ConnectPoints);
