@@ -153,7 +153,7 @@ namespace Quaneno.Qlcd.Image.Converter
 			double sum = 0.0;
 			for (int i = 1; i < 256; i++)
 			{
-				sum += i * histogram[i];
+				sum += (long)i * histogram[i];
 			}
 
 			int indexLeft = Array.FindIndex(histogram, NonZero);
@@ -170,7 +170,7 @@ namespace Quaneno.Qlcd.Image.Converter
 				{
 					continue;
 				}
-				cSum += i * histogram[i];
+				cSum += (long)i * histogram[i];
 				cWeight += histogram[i];				//加权
 
 				// Between-class variance up to a constant: (cSum*total - sum*cWeight)^2 /
@@ -197,10 +197,10 @@ namespace Quaneno.Qlcd.Image.Converter
 			int[] histogram = GetHistogram(coordinatesGrayArray);
 			int total = coordinatesGrayArray.Length;
 
-			int sum = 0;
+			long sum = 0;
 			for (int i = 1; i < 256; i++)
 			{
-				sum += i * histogram[i];
+				sum += (long)i * histogram[i];
 			}
 
 			int indexLeft = Array.FindIndex(histogram, NonZero);
@@ -214,17 +214,18 @@ namespace Quaneno.Qlcd.Image.Converter
 			// Capped at 100 rounds in case the values cycle and never settle.
 			for (int i = 0; i < 100; i++)
 			{
-				int sum1 = 0, sum2 = 0;
+				long sum1 = 0;
+				int sum2 = 0;
 
 				for (int j = indexLeft; j <= threshold; j++)
 				{
-					sum1 += j * histogram[j];
+					sum1 += (long)j * histogram[j];
 					sum2 += histogram[j];
 				}
 
 				// The new threshold is the mean of the two class averages, with integer division.
 				// The upper class stays non-empty while threshold is below indexRight.
-				int result = (sum1 / sum2 + (sum - sum1) / (total - sum2)) >> 1;
+				int result = (int)((sum1 / sum2 + (sum - sum1) / (total - sum2)) >> 1);
 
 				if (threshold == result)
 					break;
