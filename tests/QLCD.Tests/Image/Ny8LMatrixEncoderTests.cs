@@ -109,5 +109,13 @@ namespace QLCD.Tests.Image
             var lines = new Ny8LMatrixEncoder().EncondePictureAsmData(PicA, com, seg);
             Assert.Equal(header, lines[4]);
         }
+
+        [Fact]
+        public void PictureOfMoreThan255BytesGivesTheSizeByteOnly()
+        {
+            // 96 x 32: 12 bytes a row, 384 = $180 bytes, of which the header's .BYTE takes $80
+            var lines = new Ny8LMatrixEncoder().EncondePictureAsmData(new ImageSourceData("PIC_W", 96, 32, new byte[384]));
+            Assert.Equal(".BYTE $0C,$20,$80,$D8", lines[4]);
+        }
     }
 }

@@ -290,7 +290,7 @@ namespace Quaneno.Qlcd.Image.Encoder.MatrixEncoder
             var currentExportIndex = exportList.Count;
             var pictures = config.ImageSorce;
             var result = new List<string>();
-            foreach (var pic in pictures)
+            foreach (var pic in pictures ?? Enumerable.Empty<ImageSourceData>())
             {
                 var pictureIndex = pictures.IndexOf(pic) + 1;
                 var pictureNumber = GetStepPictureNumberByte(pictureIndex);
@@ -318,6 +318,10 @@ namespace Quaneno.Qlcd.Image.Encoder.MatrixEncoder
             var seg = config.SegDirection;
             var imageList = config.ImageSorce;
             var result = new List<string>();
+            if (imageList == null)
+            {
+                return result;
+            }
             foreach(var image in imageList) 
             {
                 var pictureAsm = EncondePictureAsmData(image, com,seg);
@@ -344,7 +348,7 @@ namespace Quaneno.Qlcd.Image.Encoder.MatrixEncoder
             result.Add($"_{imageName}:");
             // The picture header is: bytes per row, height, total data bytes, option byte
             // (direction and last-byte bit count).
-            result.Add($".BYTE {HexString}{widthByte:X2},{HexString}{height:X2},{HexString}{sizeByte:X2},{HexString}{option:X2}");
+            result.Add($".BYTE {HexString}{widthByte:X2},{HexString}{height:X2},{HexString}{(sizeByte & 0xff):X2},{HexString}{option:X2}");
             result.AddRange(data);
             return result;
         }
