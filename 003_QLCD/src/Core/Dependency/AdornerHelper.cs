@@ -48,11 +48,11 @@ namespace Q_LCD.Core.Dependency
             }
             var adorners = layer.GetAdorners(element);
 
-            // Only the first adorner on the element is removed, and that may be one added by the
-            // other property of this class.
-            if (adorners != null && adorners.Any())
+            // Only the first select adorner on the element is removed; adorners added by the
+            // other property of this class stay.
+            if (adorners != null && adorners.OfType<SelectAdorner>().Any())
             {
-                layer.Remove(adorners.FirstOrDefault());
+                layer.Remove(adorners.OfType<SelectAdorner>().FirstOrDefault());
             }
 
             if ((bool)e.NewValue)
@@ -112,9 +112,9 @@ namespace Q_LCD.Core.Dependency
             }
             var adorners = layer.GetAdorners(element);
 
-            if (adorners != null && adorners.Any())
+            if (adorners != null && adorners.OfType<IconAdorner>().Any())
             {
-                layer.Remove(adorners.FirstOrDefault());
+                layer.Remove(adorners.OfType<IconAdorner>().FirstOrDefault());
             }
 
             if ((bool)e.NewValue)
