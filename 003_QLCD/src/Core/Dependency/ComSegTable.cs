@@ -35,6 +35,13 @@ namespace Q_LCD.Core.Dependency
         {
             obj.SetValue(DataGridColumnsProperty, value);
         }
+        private static readonly DependencyProperty ColumnsChangedHandlerProperty =
+            DependencyProperty.RegisterAttached(
+                "ColumnsChangedHandler",
+                typeof(NotifyCollectionChangedEventHandler),
+                typeof(ComSegTable),
+                new PropertyMetadata(null));
+
         private static void DataGridColumnsChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // Skipped in the designer so design-time values do not fill the grid.
@@ -48,6 +55,14 @@ namespace Q_LCD.Core.Dependency
             if (dataGrid == null)
             {
                 return;
+            }
+
+            ObservableCollection<DataGridColumn> oldColumns = e.OldValue as ObservableCollection<DataGridColumn>;
+            NotifyCollectionChangedEventHandler oldHandler = dataGrid.GetValue(ColumnsChangedHandlerProperty) as NotifyCollectionChangedEventHandler;
+            if (oldColumns != null && oldHandler != null)
+            {
+                oldColumns.CollectionChanged -= oldHandler;
+                dataGrid.ClearValue(ColumnsChangedHandlerProperty);
             }
 
             ObservableCollection<DataGridColumn> columns = e.NewValue as ObservableCollection<DataGridColumn>;
@@ -65,7 +80,7 @@ namespace Q_LCD.Core.Dependency
                 }
             }
             // Later edits to the collection are copied to the grid by this handler.
-            columns.CollectionChanged += (sender, args) =>
+            NotifyCollectionChangedEventHandler handler = (sender, args) =>
                                          {
                                              switch (args.Action)
                                              {
@@ -107,9 +122,15 @@ namespace Q_LCD.Core.Dependency
                                                      }
                                                      break;
                                                  case NotifyCollectionChangedAction.Replace:
+                                                     if (args.NewItems != null && args.NewItems.Count > 0)
+                                                     {
+                                                         dataGrid.Columns[args.NewStartingIndex] = (DataGridColumn)args.NewItems[0];
+                                                     }
                                                      break;
                                              }
                                          };
+            columns.CollectionChanged += handler;
+            dataGrid.SetValue(ColumnsChangedHandlerProperty, handler);
         }
 
         /// <summary>
