@@ -69,7 +69,7 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
 
                 if (!isConnected)
                 {
-                    // The final try reuses the node array filled by the failed attempts.
+                    // The final try starts from a fresh node array.
                     isConnected = Search(config, 2, ref pathNodes, true, backgroundWorker); ;
                 }
             }
@@ -125,6 +125,7 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
             var startPoint = config.StartPoint;
             var searched = new bool[width + 1, height + 1];
 
+            pathNodes = new PathNode[width + 1, height + 1];
             var startPathNode = new PathNode(startPoint, endPoint);//设置路径的起始节点
             pathNodes[(int)startPoint.X, (int)startPoint.Y] = startPathNode;
 
@@ -214,7 +215,7 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
                         openNodes.Add(adjacenPathNode);//加入集合
                     }
 
-                    // Stored here so later attempts and the walk-back find this node.
+                    // Stored here so the walk-back finds this node.
                     pathNodes[x, y] = adjacenPathNode;//更新节点
                 }
 
