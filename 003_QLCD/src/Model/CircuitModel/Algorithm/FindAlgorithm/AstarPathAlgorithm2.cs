@@ -48,8 +48,8 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
             // Tries clearance 2 first, then 1, keeping the first run that reaches the end.
             for (int i = 2; i >= 1; i--)
             {
-                // Every attempt writes into the same node array, so nodes left from a failed run
-                // are still there for the next one.
+                // Every attempt starts from a fresh node array, so a failed run leaves nothing behind.
+                pathNodes = new PathNode[width + 1, height + 1];
                 if (Search(config, i, ref pathNodes))
                 {
                     isConnected = true;
@@ -140,8 +140,8 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
                         }
 
                         //判断现在的情况是不是更优
-                        var g = PathNode.GetTraversalCost(adjacenPathNode.Location, adjacenPathNode.ParentNode.Location);
-                        if (lowCostPathNode.G + g >= adjacenPathNode.G)
+                        var g = PathNode.GetTraversalCost(adjacenPathNode.Location, lowCostPathNode.Location);
+                        if (lowCostPathNode.G + g < adjacenPathNode.G)
                         {
                             adjacenPathNode.ParentNode = lowCostPathNode;
                         }
