@@ -84,8 +84,8 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
                     int tempY = y + (int)item.Y;
 
                     //觸碰到即停止;
-                    if (tempX < originX + xLength && tempX >= originX
-                        && tempY >= originY && tempY < originY + yLength
+                    if (tempX <= originX + xLength && tempX >= originX
+                        && tempY >= originY && tempY <= originY + yLength
                         && visited[tempX, tempY] == false)
                     {
                         var currentPoint = new Point(tempX, tempY);
