@@ -53,7 +53,7 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
         }
 
         /// <summary>
-        /// Returns a parent grid; any cell never reached keeps the default (0,0) parent, which the
+        /// Returns a parent grid; any cell never reached keeps the (-1,-1) parent, which the
         /// backtrack treats as a failure.
         /// </summary>
         private Point[,] GetPathPoints(FindPathConfig findPathConfig)
@@ -99,6 +99,13 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
 
             //每個點的上一層父節點
             var pointToFatherPoint = new Point[panelSizeWidth + 1, panelSizeHeight + 1];
+            for (int i = 0; i <= panelSizeWidth; i++)
+            {
+                for (int j = 0; j <= panelSizeHeight; j++)
+                {
+                    pointToFatherPoint[i, j] = new Point(-1, -1);
+                }
+            }
             // The start is its own parent so the backtrack can recognise it.
             pointToFatherPoint[x, y] = new Point(x, y);
 
@@ -190,9 +197,8 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
                     //加入路徑
                     pathChanges.Add(new Point(gola_x, gola_y));
 
-                    // Reaching (0,0) means an unreached cell was met, except when the start itself
-                    // is (0,0).
-                    if (gola_x == 0 && gola_y == 0)
+                    // Reaching (-1,-1) means an unreached cell was met.
+                    if (gola_x < 0 || gola_y < 0)
                     {
                         isError = true;
                         break;
