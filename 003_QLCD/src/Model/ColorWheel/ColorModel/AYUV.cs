@@ -112,8 +112,10 @@ namespace Q_LCD.Model.ColorWheel.ColorModel
         /// <returns></returns>
         public static bool operator ==(AYUV item1, AYUV item2)
         {
-            // Alpha is not compared, so two colours that differ only in A are equal; a null
-            // operand throws when its Y is read.
+            // Alpha is not compared, so two colours that differ only in A are equal; two null
+            // operands are equal and one null operand is unequal.
+            if (ReferenceEquals(item1, item2)) return true;
+            if (ReferenceEquals(item1, null) || ReferenceEquals(item2, null)) return false;
             return item1.Y == item2.Y && item1.U == item2.U && item1.V == item2.V;
         }
         /// <summary>
@@ -124,7 +126,7 @@ namespace Q_LCD.Model.ColorWheel.ColorModel
         /// <returns></returns>
         public static bool operator !=(AYUV item1, AYUV item2)
         {
-            return item1.Y != item2.Y || item1.U != item2.U || item1.V != item2.V;
+            return !(item1 == item2);
         }
         /// <summary>
         /// Equals 使用==判斷是否相同
@@ -145,9 +147,8 @@ namespace Q_LCD.Model.ColorWheel.ColorModel
         /// <returns></returns>
         public override int GetHashCode()
         {
-            // The hash includes A while equality ignores it, so equal values can hash differently;
-            // do not use AYUV as a dictionary key without aligning the two.
-            return Y.GetHashCode() ^ U.GetHashCode() ^ V.GetHashCode() ^ A.GetHashCode();
+            // The hash ignores A, as equality does, so equal values hash alike.
+            return Y.GetHashCode() ^ U.GetHashCode() ^ V.GetHashCode();
         }
 
 
