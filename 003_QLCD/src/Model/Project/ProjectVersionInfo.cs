@@ -4,7 +4,7 @@ namespace Q_LCD.Model.Project
     /// <summary>
     /// 工程文件版本信息
     /// </summary>
-    class ProjectVersionInfo
+    public class ProjectVersionInfo
     {
         /// <summary>
         /// Written as XML attributes; defaults give "1" and "02" when nothing is loaded.
