@@ -82,6 +82,8 @@ namespace Q_LCD.Model.SentenceData
 
         private double _maxDuration = 240.0;
 
+        private double? _backupDuration;
+
         #endregion
 
         #region Constructor
@@ -290,9 +292,9 @@ namespace Q_LCD.Model.SentenceData
         public void BeginEdit()
         {
             // MemberwiseClone is a shallow copy, so Backup shares the same Element and
-            // EffectSetting instances. A duration edited through Duration during the edit is not
-            // undone by CancelEdit.
+            // EffectSetting instances. The duration is kept separately so CancelEdit can restore it.
             this.Backup = MemberwiseClone() as MartixStepModel;
+            this._backupDuration = this._effectSetting != null ? this._effectSetting.Duration : (double?)null;
         }
 
         public void CancelEdit()
@@ -312,6 +314,11 @@ namespace Q_LCD.Model.SentenceData
             this.StartX = this.Backup.StartX;
             this.StartY = this.Backup.StartY;
             this.EffectSetting = this.Backup.EffectSetting;
+            if (this.EffectSetting != null && this._backupDuration.HasValue)
+            {
+                this.EffectSetting.Duration = this._backupDuration.Value;
+                this.RaisePropertyChanged("Duration");
+            }
         }
 
         public void EndEdit()
