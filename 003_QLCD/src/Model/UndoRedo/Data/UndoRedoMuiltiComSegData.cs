@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Q_LCD.Model.SimutlorData.IconBaseData;
 using Q_LCD.Model.UndoRedo.Info;
 using Q_LCD.ViewModel;
@@ -50,15 +51,15 @@ namespace Q_LCD.Model.UndoRedo.Data {
         }
 
         /// <summary>
-        /// Undo applies the old values in the same forward order as Redo. If one segment appears
-        /// twice, the assignment of its last entry is the one that remains.
+        /// Undo applies the old values in the reverse order of Redo. If one segment appears
+        /// twice, the assignment of its first entry is the one that remains.
         /// </summary>
         public void Undo() {
             List<SegmentModelDataInfo> dataInfo   = this.DataInfo;
             IconBaseSimulatorViewModel model      = this.SimulatorViewModel;
             List<IconComSegStepModel>  refreshmap = new List<IconComSegStepModel>();
 
-            foreach (SegmentModelDataInfo current in dataInfo) {
+            foreach (SegmentModelDataInfo current in Enumerable.Reverse(dataInfo)) {
                 IconComSegStepModel oldValue = current.OldValue;
                 IconComSegStepModel newValue = current.NewValue;
                 current.Model.SetComSegModel(oldValue);
