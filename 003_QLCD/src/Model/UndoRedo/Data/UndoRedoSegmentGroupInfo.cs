@@ -48,7 +48,7 @@ namespace Q_LCD.Model.UndoRedo.Data {
                     }
                 }
 
-                if (item.OldGroup != null) {
+                if (item.OldGroup != null && !ReferenceEquals(item.OldGroup, item.NewGroup)) {
                     IconGroupModel m = item.OldGroup;
                     if (m.GroupSegmentDatas.Contains(model)) {
                         m.GroupSegmentDatas.Remove(model);
@@ -92,7 +92,7 @@ namespace Q_LCD.Model.UndoRedo.Data {
                     }
                 }
 
-                if (item.NewGroup != null) {
+                if (item.NewGroup != null && !ReferenceEquals(item.NewGroup, item.OldGroup)) {
                     IconGroupModel m = item.NewGroup;
                     if (m.GroupSegmentDatas.Contains(model)) {
                         m.GroupSegmentDatas.Remove(model);
