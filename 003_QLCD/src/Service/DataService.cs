@@ -71,7 +71,7 @@ namespace Q_LCD.Service
         public event EventHandler<ProgressChangedEventArgs> OpenProjectProgressChanged;
 
         /// <summary>
-        /// Keeps at most 100 undo steps; saving or opening a project always clears the whole
+        /// Keeps at most 100 undo steps; a successful save or opening a project clears the whole
         /// history.
         /// </summary>
         UndoRedoManager UndoRedoManager { get; } =new UndoRedoManager() { MaximumUndoLimit = 100 };
@@ -416,8 +416,8 @@ namespace Q_LCD.Service
         }
 
         /// <summary>
-        /// Any failure, including an empty path, is swallowed, so the caller gets no sign that the
-        /// save failed. The undo history is still cleared.
+        /// Any failure, including an empty path, is rethrown to the caller. The undo history is
+        /// cleared only after a successful write.
         /// </summary>
         public void SaveProjectFile(string filePath)
         {
@@ -453,20 +453,21 @@ namespace Q_LCD.Service
                 }
                 var writer = new LcdProjectWriter(proj);
                 writer.Wirter();
+                UndoRedoManager.ClearAll();
 
             }
             catch (Exception ex)
             {
                 string e = ex.Message;
+                throw;
             }
             finally
             {               
-                UndoRedoManager.ClearAll();
             }
         }
 
         /// <summary>
-        /// Unlike saving, errors are rethrown to the caller. The undo history is cleared either
+        /// As with saving, errors are rethrown to the caller. The undo history is cleared either
         /// way.
         /// </summary>
         public void OpenProjectFile(string filePath)
@@ -484,7 +485,7 @@ namespace Q_LCD.Service
                 }
                 var projectModel = _propject;
                 var images = _imagFiles;
-                projectModel.FilePath = lcdProject.ProjectInfo.FilePath;
+                projectModel.FilePath = filePath;
                 projectModel.Mode = lcdProject.ProjectInfo.Mode;
                 projectModel.ComCount = lcdProject.ProjectInfo.ComCount;
                 projectModel.SegCount = lcdProject.ProjectInfo.SegCount;
