@@ -564,10 +564,12 @@ internal class SegmentService
     /// </summary>
     private MatrixSegmentModel CopyMartixDataContext(MatrixSegmentModel oldModel, AbstractSegmentModel parent = null)
     {
-        // Left, Top, colours and wiring are not copied for matrices. The copy starts with the
+        // Colours and wiring are not copied for matrices. The copy starts with the
         // constructor's defaults for these.
         return new MatrixSegmentModel
         {
+            Left = oldModel.Left,
+            Top = oldModel.Top,
             RowCount = oldModel.RowCount,
             ColumnCount = oldModel.ColumnCount,
             Height = oldModel.Height,
