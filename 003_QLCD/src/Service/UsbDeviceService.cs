@@ -180,9 +180,8 @@ namespace Q_LCD.Service
         }
         public bool Ny8LSingleStep()
         {
-            // Unlike the other calls, this one has no null check and throws when no device is
-            // active.
-            return Ny8LIceDevice.SingleStep();
+            // Like the other calls, this one returns false when no device is active.
+            return Ny8LIceDevice?.SingleStep() ?? false;
         }
 
         #endregion       
