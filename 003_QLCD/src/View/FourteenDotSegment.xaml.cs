@@ -67,6 +67,9 @@ namespace Q_LCD.View
             get { return (double)GetValue(SegmentIntervalProperty); }
             set { SetValue(SegmentIntervalProperty, value); }
         }
+        // Last interval actually applied to the segment positions.
+        private double appliedSegmentInterval;
+
         private static void OnSegmentIntervalChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (!(d is IPathSegmentControl))
@@ -75,9 +78,11 @@ namespace Q_LCD.View
             double temp = (double)e.NewValue;
             // Values above 3 are stored on the property but move nothing.
             if (temp > 3) return;
-            // Shift is the new value minus the old one. For example, 0.5 to 2.0 moves each segment
+            // Shift is the new value minus the last applied one. For example, 0.5 to 2.0 moves each segment
             // by 1.5.
-            double subtraction = temp - (double)e.OldValue;
+            FourteenDotSegment control = (FourteenDotSegment)d;
+            double subtraction = temp - control.appliedSegmentInterval;
+            control.appliedSegmentInterval = temp;
             foreach (Path path in listPath)
             {
                 switch (path.Name)
