@@ -68,6 +68,8 @@ namespace Q_LCD.View
             get { return (double)GetValue(SegmentIntervalProperty); }
             set { SetValue(SegmentIntervalProperty, value); }
         }
+        private double appliedSegmentInterval;
+
         private static void OnSegmentIntervalChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (!(d is IPathSegmentControl))
@@ -76,9 +78,11 @@ namespace Q_LCD.View
             double temp = (double)e.NewValue;
             // A value above 3 is still stored but moves no segment.
             if (temp > 3) return;
-            // Segments move by the difference from the previous value. For example, 1.0 to 1.5
+            // Segments move by the difference from the previously applied value. For example, 1.0 to 1.5
             // shifts each by 0.5, and going back to 1.0 shifts by -0.5.
-            double subtraction = temp - (double)e.OldValue;
+            FourteenSegment control = (FourteenSegment)d;
+            double subtraction = temp - control.appliedSegmentInterval;
+            control.appliedSegmentInterval = temp;
             foreach (Path path in listPath)
             {
                 switch (path.Name)
