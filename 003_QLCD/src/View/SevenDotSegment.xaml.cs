@@ -62,6 +62,7 @@ namespace Q_LCD.View
         }
 
         public static readonly DependencyProperty SegmentIntervalProperty = DependencyProperty.Register("SegmentInterval", typeof(double), typeof(SevenDotSegment),new FrameworkPropertyMetadata((double)0,new PropertyChangedCallback(OnSegmentIntervalChanged)));
+        private double appliedInterval;
         public double SegmentInterval
         {
             get { return (double)GetValue(SegmentIntervalProperty); }
@@ -85,7 +86,9 @@ namespace Q_LCD.View
                 else
                 {
 
-                    double offset = (double)e.NewValue - (double)e.OldValue;
+                    var owner = (SevenDotSegment)d;
+                    double offset = (double)e.NewValue - owner.appliedInterval;
+                    owner.appliedInterval = (double)e.NewValue;
 
                     // A, D and G shift horizontally, and B, C, E and F shift vertically. H matches
                     // neither case and is never moved.
