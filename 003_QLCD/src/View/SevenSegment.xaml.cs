@@ -69,6 +69,9 @@ namespace Q_LCD.View
             set { SetValue(SegmentIntervalProperty, value); }
         }
 
+        // Interval the segments were last shifted to; values above 3 are never applied.
+        private double lastAppliedSegmentInterval = 0;
+
         /// <summary>
         /// Segments move by the change in interval, not by its absolute value. For example, 0 to 2
         /// shifts them by 2, and 2 to 0.5 shifts them by -1.5.
@@ -86,7 +89,9 @@ namespace Q_LCD.View
                 else
                 {
 
-                    double offset = (double)e.NewValue - (double)e.OldValue;
+                    var owner = (SevenSegment)d;
+                    double offset = (double)e.NewValue - owner.lastAppliedSegmentInterval;
+                    owner.lastAppliedSegmentInterval = (double)e.NewValue;
 
                     // A, D and G shift horizontally, and B, C, E and F shift vertically. Paths
                     // with any other name are skipped.
