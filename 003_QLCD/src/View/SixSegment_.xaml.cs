@@ -71,6 +71,8 @@ namespace Q_LCD.View
             get { return (double)GetValue(SegmentIntervalProperty); }
             set { SetValue(SegmentIntervalProperty, value); }
         }
+
+        private double _appliedSegmentInterval;
         //box大小发生改变，段码也随之改变   
         private static void OnSegmentIntervalChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -82,7 +84,11 @@ namespace Q_LCD.View
             if (((double) e.NewValue) > 3) return;
             // Paths are shifted by the change, not set to the new value: 1 to 1.5 passes 0.5, and
             // 1.5 back to 1 passes -0.5.
-            double _value = ((double)e.NewValue) - ((double)e.OldValue);
+            var _control = d as SixSegment;
+            if (_control == null)
+                return;
+            double _value = ((double)e.NewValue) - _control._appliedSegmentInterval;
+            _control._appliedSegmentInterval = (double)e.NewValue;
             foreach (var _path in _list)
             {
                 // A, D and F change horizontally; B, C and E change vertically.
