@@ -778,7 +778,7 @@ namespace Q_LCD.ViewModel
             Point currentPoint = e.GetPosition(currentFrameworkElement);
             FrameworkElement mouseDownCheckElement = UiHelpers.TryFindFromPoint<FrameworkElement>(currentFrameworkElement, currentPoint);
 
-            if (mouseDownCheckElement.DataContext != SelectElement)
+            if (mouseDownCheckElement?.DataContext != SelectElement)
                 return;
 
 
@@ -970,7 +970,7 @@ namespace Q_LCD.ViewModel
             Point currentPoint = e.GetPosition(currentFrameworkElement);
             FrameworkElement mouseDownCheckElement = UiHelpers.TryFindFromPoint<FrameworkElement>(currentFrameworkElement, currentPoint);
 
-            if (!(mouseDownCheckElement.DataContext is AbstractSegmentModel))
+            if (!(mouseDownCheckElement?.DataContext is AbstractSegmentModel))
             {
                 if (SelectElement != null)
                     SelectElement.IsShowAdorner = false;
@@ -1051,7 +1051,7 @@ namespace Q_LCD.ViewModel
             Point currentMousePoint = currentPoint;
             FrameworkElement mouseDownCheckElement = UiHelpers.TryFindFromPoint<FrameworkElement>(currentFrameworkElement, currentMousePoint);
 
-            if (mouseDownCheckElement.DataContext != SelectElement)
+            if (mouseDownCheckElement?.DataContext != SelectElement)
                 return false;
 
             return true;
@@ -1966,7 +1966,7 @@ namespace Q_LCD.ViewModel
         /// </summary>
         private void PasteBtnEvent()
         {
-            if (CopyElementData == null)
+            if (CopyElementData == null || ItemsSource == null)
                 return;
 
 
