@@ -641,7 +641,7 @@ namespace Q_LCD.ViewModel
                 PositionMode = currentPositionMode
             };
             #endregion
-            var pinConnectInfos = e.Result as List<PinConnectInfo>;
+            var pinConnectInfos = e.Error == null && !e.Cancelled ? e.Result as List<PinConnectInfo> : null;
             // A null result, for example after a cancellation returned early from DoWork, clears
             // the circuit and closes the progress window without building pins.
             if (pinConnectInfos == null)
