@@ -143,9 +143,8 @@ namespace Q_LCD.ViewModel
                 for (int countIndex = 0; countIndex < elementGroup.Count; countIndex++)
                 {
                     var group = elementGroup[countIndex];
-                    // Only one reserved index is skipped per group. Two reserved indices in a row
-                    // would leave the second one in use.
-                    if (cantUseSeg.Contains(segIndex))
+                    // Reserved indices are skipped, including several in a row.
+                    while (cantUseSeg.Contains(segIndex))
                     {
                         segIndex++;
                     }
@@ -177,9 +176,9 @@ namespace Q_LCD.ViewModel
                             foreach (var item1 in indexs)
                             {
                                 // This takes the first common whose slot at this segment is free
-                                // in at least one of the two dictionaries. If none qualifies,
+                                // in both dictionaries. If none qualifies,
                                 // comIndex stays 0.
-                                if (!linesotredList.ContainsKey(Tuple.Create(segIndex, item1)) ||
+                                if (!linesotredList.ContainsKey(Tuple.Create(segIndex, item1)) &&
                                     !usedList.ContainsKey(Tuple.Create(segIndex, item1)))
                                 {
                                     comIndex = item1;
