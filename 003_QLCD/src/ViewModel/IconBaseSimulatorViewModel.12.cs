@@ -118,8 +118,8 @@ namespace Q_LCD.ViewModel
             foreach (ElementLocation element in elements)
             {
                 // Locations that share a parent are grouped under that parent. A location without
-                // a parent is keyed by its own element, so two parentless locations with the same
-                // element make Add throw on a duplicate key.
+                // a parent is keyed by its own element, so parentless locations with the same
+                // element are grouped under that element.
                 if (element.Parent != null)
                 {
                     if (elementListDic.ContainsKey(element.Parent))
@@ -139,7 +139,14 @@ namespace Q_LCD.ViewModel
                     List<ElementLocation> elementList = new List<ElementLocation>() {
                                 element
                             };
-                    elementListDic.Add(element.Element, elementList);
+                    if (elementListDic.ContainsKey(element.Element))
+                    {
+                        elementListDic[element.Element].Add(element);
+                    }
+                    else
+                    {
+                        elementListDic.Add(element.Element, elementList);
+                    }
                 }
             }
             return elementListDic;
