@@ -138,7 +138,7 @@ namespace Q_LCD.ViewModel
                     {
                         var pathIcon = customSegmentSelectedElement as IPathSegmentControl;
                         //清除路径段上选定
-                        var children = newWillSelectedElement.FindVisualChildren<Path>().ToList();
+                        var children = customSegmentSelectedElement.FindVisualChildren<Path>().ToList();
                         IList customSegmentSelectedPath = pathIcon.MuiltiSelectedPath;
                         foreach (var customSegmentChildPath in children)
                         {
@@ -291,7 +291,7 @@ namespace Q_LCD.ViewModel
                     {
                         var pathIcon = customSegmentSelectedElement as IPathSegmentControl;
                         //清除路径段上选定
-                        var children = newWillSelectedElement.FindVisualChildren<Path>().ToList();
+                        var children = customSegmentSelectedElement.FindVisualChildren<Path>().ToList();
                         var customSegmentSelectedPath = pathIcon.MuiltiSelectedPath;
                         foreach (var customSegmentChildPath in children)
                         {
