@@ -69,12 +69,14 @@ namespace Q_LCD.ViewModel
                 }
                 else
                 {
-                    Regex r = new Regex("[a-zA-Z]");
+                    Regex r = new Regex("[^0-9]");
                     // The icon number continues from the last placed element, whatever its prefix:
-                    // every letter is stripped from its name and the remaining text is parsed. For
-                    // example, "DIG12" gives 12, so the new name is "PIC13" or "DIG13". The name
-                    // must hold nothing but letters and digits for the parse to succeed.
-                    iconNumber = Convert.ToInt32(r.Replace(segmentModel.Name, string.Empty)) + 1;
+                    // every non-digit character is stripped from its name and the remaining text is
+                    // parsed. For example, "DIG12" gives 12, so the new name is "PIC13" or "DIG13".
+                    // A name whose digits cannot be parsed restarts numbering at 1.
+                    int lastNumber;
+                    int.TryParse(r.Replace(segmentModel.Name, string.Empty), out lastNumber);
+                    iconNumber = lastNumber + 1;
                     return string.Format("{0}{1}", initialName, iconNumber);
 
                 }
