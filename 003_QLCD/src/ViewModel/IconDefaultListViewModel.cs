@@ -221,7 +221,7 @@ namespace Q_LCD.ViewModel
                     // On a name clash within this batch the code waits 100 ms and asks again, so a
                     // new name presumably comes from the current time; only one retry is made.
                     var newName = segmentService.GetNewCustomName();
-                    if (ldbFileInfoDictionary.ContainsKey(newName))
+                    if (ldbFileInfoDictionary.Values.Any(info => info.Name == newName))
                     {
                         Thread.Sleep(100);
                         newName = segmentService.GetNewCustomName();
