@@ -338,7 +338,7 @@ namespace Q_LCD.ViewModel
 
         private void SelectionChangedEvent(SelectionChangedEventArgs e)
         {
-            var bitmapSource = e.AddedItems[0] as BitmapSource;
+            var bitmapSource = e.AddedItems.Count > 0 ? e.AddedItems[0] as BitmapSource : null;
             if (bitmapSource == null)
                 return;
 
