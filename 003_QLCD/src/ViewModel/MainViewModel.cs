@@ -258,6 +258,10 @@ namespace Q_LCD.ViewModel
         /// </summary>
         private bool _isImageEditDisplay = true;
         /// <summary>
+        /// 最近一次儲存是否失敗
+        /// </summary>
+        private bool _saveFailed;
+        /// <summary>
         /// Initializes a new instance of the <see cref="MainViewModel" /> class.
         /// </summary>
         /// <param name="dataService">The data service.</param>
@@ -1331,8 +1335,10 @@ namespace Q_LCD.ViewModel
                 ((DataService)this.DataService)?.IconDataBaseDirtyCheck();
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this._saveFailed = true;
+                this.DialogService.ShowErrorMessage(this, ex.Message, "Q-LCD");
             }
         }
 
@@ -1356,8 +1362,10 @@ namespace Q_LCD.ViewModel
                 this.AddRecentProject(path);
                 ((DataService)this.DataService)?.IconDataBaseDirtyCheck();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this._saveFailed = true;
+                this.DialogService.ShowErrorMessage(this, ex.Message, "Q-LCD");
             }
         }
 
@@ -1489,7 +1497,7 @@ namespace Q_LCD.ViewModel
         private void DownLoadBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.DownLoadBackgroundWorker.Dispose();
-            var result = e.Result as DeviceResult;
+            var result = e.Error == null ? e.Result as DeviceResult : null;
             this.DownloadResult = result;
             this.ProcessWindowViewModel.Close();
         }
@@ -1567,8 +1575,9 @@ namespace Q_LCD.ViewModel
             {
                 case MessageBoxResult.Yes:
                     {
+                        this._saveFailed = false;
                         this.SaveProject();
-                        return true;
+                        return !this._saveFailed;
                     }
                 case MessageBoxResult.No:
                     return true;
