@@ -98,6 +98,11 @@ namespace Q_LCD.ViewModel
                     UserSegment userSegment = customSegmentView.CustomItemsControl.Items[0] as UserSegment;
                     UserSegmentModel userSegmentModel = userSegment.DataContext as UserSegmentModel;
 
+                    if (SelectElement != null)
+                    {
+                        SelectElement.IsShowAdorner = false;
+                        SelectElement = null;
+                    }
                     CustomSegmentSource = customSegmentView;
                     UserSegmentSource = userSegmentModel;
                     // Whenever a new source is selected, the handlers are attached here and detached
