@@ -1802,10 +1802,10 @@ namespace Q_LCD.ViewModel
         /// <returns></returns>
         private WriteableBitmap ResizeImage(WriteableBitmap sourceBitmap, Size newSize, Size oldSize)
         {
-            // The scale factor is the ratio of the previous size to the new size. Cell size and
+            // The scale factor is the ratio of the new size to the previous size. Cell size and
             // zoom cancel out, so only the two sizes matter.
-            var zoonX = oldSize.Width / CellSize / ScaleSize / (newSize.Width / CellSize / ScaleSize);
-            var zoomY = oldSize.Height / CellSize / ScaleSize / (newSize.Height / CellSize / ScaleSize);
+            var zoonX = newSize.Width / CellSize / ScaleSize / (oldSize.Width / CellSize / ScaleSize);
+            var zoomY = newSize.Height / CellSize / ScaleSize / (oldSize.Height / CellSize / ScaleSize);
             var transform = new ScaleTransform(zoonX, zoomY);
             var transformedBitmap = new TransformedBitmap(sourceBitmap, transform);
             return ConvertToWriteableBitmap(transformedBitmap);
@@ -2611,9 +2611,9 @@ namespace Q_LCD.ViewModel
             for (int j = 0; j < text.Length; j++)
             {
                 // The glyph tables are indexed from character code 32, so the first row of each
-                // table is the space character. Characters outside the table make the index out of
-                // range.
+                // table is the space character. Characters outside the table are left blank.
                 int index = Convert.ToInt32(text[j]) - 32;
+                if (index < 0 || index >= matrix.GetLength(0)) continue;
                 for (int i = 0; i < height; i++)
                 {
                     for (int k = 0; k < width; k++)
