@@ -666,7 +666,7 @@ namespace Q_LCD.ViewModel
             FrameworkElement hireacyElement = UiHelpers.TryFindFromPoint<FrameworkElement>(element, p);
             // Right-clicking empty space clears the selection, so ContextMenuOpenEvent then
             // suppresses the menu.
-            if (!(hireacyElement.DataContext is AbstractSegmentModel))
+            if (!(hireacyElement?.DataContext is AbstractSegmentModel))
             {
                 if (SelectElement != null)
                     SelectElement.IsShowAdorner = false;
@@ -737,7 +737,7 @@ namespace Q_LCD.ViewModel
 
             Point point = new Point(p.X, p.Y);
             FrameworkElement hireacyElement = UiHelpers.TryFindFromPoint<FrameworkElement>(element, point);
-            AbstractSegmentModel model = hireacyElement.DataContext as AbstractSegmentModel;
+            AbstractSegmentModel model = hireacyElement?.DataContext as AbstractSegmentModel;
 
             // A move starts only when the pressed element's model is the selected one.
             return model == SelectElement;
@@ -1158,7 +1158,7 @@ namespace Q_LCD.ViewModel
                 Point mp = new Point(p.X, p.Y);
                 FrameworkElement hireacyElement = UiHelpers.TryFindFromPoint<FrameworkElement>(element, mp);
 
-                AbstractSegmentModel model = hireacyElement.DataContext as AbstractSegmentModel;
+                AbstractSegmentModel model = hireacyElement?.DataContext as AbstractSegmentModel;
                 if (model == null)
                     return;
 
