@@ -200,7 +200,10 @@ namespace Q_LCD.Model.ColorWheel.ColorModel
         /// <returns></returns>
         public static bool operator ==(DoubleColor x, DoubleColor y)
         {
-            // Compares all four channels exactly as doubles; a null operand throws.
+            // Compares all four channels exactly as doubles; two null operands are equal and one
+            // null operand is unequal.
+            if (ReferenceEquals(x, y)) return true;
+            if (ReferenceEquals(x, null) || ReferenceEquals(y, null)) return false;
             return x.A == y.A && x.R == y.R && x.G == y.G && x.B == y.B;
         }
 
