@@ -149,7 +149,7 @@ namespace Q_LCD.Service
             }
             catch (Exception ex)
             {
-                return null; ;
+                return null;
             }
 
         }

@@ -81,7 +81,7 @@ namespace Q_LCD.View
             {
                 var segments = UiHelpers.FindLogicalChildren<Path>(d);
                 // Values above 3 leave the segments untouched.
-                if ((double)e.NewValue > (double)3)
+                if ((double)e.NewValue > 3)
                     return;
                 else
                 {

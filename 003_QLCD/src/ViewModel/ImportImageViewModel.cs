@@ -306,7 +306,7 @@ namespace Q_LCD.ViewModel
             var colorToBlackWhite = new ColorToBlackWhite(new ImageFileReader(ResizeImage(selectImageSource, size)));
             _bitmapSource[selectImageSource] = colorToBlackWhite;
             colorToBlackWhite.Threshold = ImportThreshold;
-            var convertSource = colorToBlackWhite.Convert(BinarizationType.ColorToBlackWhiteWithThreshold); ;
+            var convertSource = colorToBlackWhite.Convert(BinarizationType.ColorToBlackWhiteWithThreshold);
 
             ColorToBlackWhiteConvert = colorToBlackWhite;
             ImportImageSource = convertSource;
@@ -449,7 +449,7 @@ namespace Q_LCD.ViewModel
 
         private BitmapSource ResizeImage(BitmapSource sourceBitmap, Size newSize)
         {
-            var xbl = newSize.Width / sourceBitmap.PixelWidth; ;
+            var xbl = newSize.Width / sourceBitmap.PixelWidth;
             var ybl = newSize.Height / sourceBitmap.PixelHeight;
             var scale = new ScaleTransform(xbl, ybl);
             return new TransformedBitmap(sourceBitmap, scale);

@@ -19,7 +19,7 @@ namespace Q_LCD.ViewModel
         {
             // The cast yields null for any other IDataService implementation; then subscribing to
             // IsCircuitModeEvent throws, while the setters' null checks skip the notifier.
-            DataService = dataService as DataService; ;
+            DataService = dataService as DataService;
             ProjectModel =  dataService.GetProject();
             ProjectModel.PropertyChanged += ProjectModel_PropertyChanged;
 

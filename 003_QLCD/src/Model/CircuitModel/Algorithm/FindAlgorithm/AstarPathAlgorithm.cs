@@ -70,7 +70,7 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
                 if (!isConnected)
                 {
                     // The final try starts from a fresh node array.
-                    isConnected = Search(config, 2, ref pathNodes, true, backgroundWorker); ;
+                    isConnected = Search(config, 2, ref pathNodes, true, backgroundWorker);
                 }
             }
             else
