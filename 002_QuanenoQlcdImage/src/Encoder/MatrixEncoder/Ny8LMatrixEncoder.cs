@@ -47,7 +47,7 @@ namespace Quaneno.Qlcd.Image.Encoder.MatrixEncoder
             {
                 "; -------------------------------------------------------------",
                 "; Q-LCD Data Format",
-                $"; VERSION: {1}.{70}",
+                $"; VERSION: {FormatVersionMajor}.{FormatVersionMinor}",
                 "; -------------------------------------------------------------",
                 ""
             };
