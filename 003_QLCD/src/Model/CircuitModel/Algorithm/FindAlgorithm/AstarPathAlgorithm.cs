@@ -69,7 +69,7 @@ namespace Q_LCD.Model.CircuitModel.Algorithm.FindAlgorithm
 
                 if (!isConnected)
                 {
-                    // The final try starts from a fresh node array.
+                    // Like the tries above, Search starts it from a fresh node array.
                     isConnected = Search(config, 2, ref pathNodes, true, backgroundWorker);
                 }
             }
