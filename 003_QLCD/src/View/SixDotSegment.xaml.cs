@@ -85,8 +85,7 @@ namespace Q_LCD.View
             if (((double) e.NewValue) > 3) return;
             // Paths are shifted by the change, not set to the new value: 1 to 1.5 passes 0.5, and
             // 1.5 back to 1 passes -0.5.
-            var _self = d as SixDotSegment;
-            if (_self == null) return;
+            var _self = (SixDotSegment)d;
             double _value = ((double)e.NewValue) - _self._appliedSegmentInterval;
             _self._appliedSegmentInterval = (double)e.NewValue;
             foreach (var _path in _list)

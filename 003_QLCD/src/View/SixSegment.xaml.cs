@@ -84,9 +84,7 @@ namespace Q_LCD.View
             if (((double) e.NewValue) > 3) return;
             // Paths are shifted by the change, not set to the new value: 1 to 1.5 passes 0.5, and
             // 1.5 back to 1 passes -0.5.
-            var _control = d as SixSegment;
-            if (_control == null)
-                return;
+            var _control = (SixSegment)d;
             double _value = ((double)e.NewValue) - _control._appliedSegmentInterval;
             _control._appliedSegmentInterval = (double)e.NewValue;
             foreach (var _path in _list)
