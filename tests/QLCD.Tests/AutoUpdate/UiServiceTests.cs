@@ -7,6 +7,9 @@ using AutoUpdate.Model;
 using AutoUpdate.Service;
 using Xunit;
 
+// One test at a time: Mono 6.8 crashed the test host once while tests loaded assemblies side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace QLCD.Tests.AutoUpdate
 {
     // AutoUpdate.exe's start-up check, as App runs it: UiService.StartUpCheck asks the FTP server
